@@ -1,0 +1,13 @@
+namespace reg_test
+{
+    /// <summary>
+    /// Predefined registry handle values exceed the int range, so the enum is based on uint.
+    /// </summary>
+    internal enum RootKeys : uint
+    {
+        ClassesRoot = 0x80000000,
+        CurrentUser = 0x80000001,
+        LocalMachine = 0x80000002,
+        Users = 0x80000003
+    }
+}
