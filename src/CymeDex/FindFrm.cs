@@ -307,7 +307,7 @@ namespace CymeDex
         /// </summary>
         private void ChangeLanguages()
         {
-            string path = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase)
+            string path = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location)
                 + @"\" + @"Languages" + @"\";
             // Collapses a doubled separator in case the directory already ends with one.
             path = path.Replace(@"\\",@"\");

@@ -497,6 +497,13 @@ namespace CymeDex
     {
       readConfigFile();
       register.progResgister();
+      // A refused trial calls Application.Exit, which OnClosing turns down while setting
+      // closeRequested; the form is closed once Load is over, and nothing more is loaded.
+      if (closeRequested)
+      {
+        BeginInvoke(new EventHandler(CloseForm));
+        return;
+      }
       addNode("\\");
       tnArray = new TreeNodeArray(tvExplorer.Nodes[0]);
       tvExplorer.Nodes[0].Expand();
@@ -513,7 +520,7 @@ namespace CymeDex
     {
       try
       {
-        string callerDir = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+        string callerDir = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         DataSet ds = new DataSet();
         string path = callerDir + "\\" + Globals.ConfigFileName;
         // When the executable sits in the root, the directory already ends in "\" and joining
@@ -564,6 +571,7 @@ namespace CymeDex
                 // The number is read from row 4, not the current row, so the config file must keep
                 // its rows in a fixed order.
                 Globals.viewWhich = int.Parse(ds.Tables[0].DefaultView[4]["View"].ToString());
+                Globals.ExtensionsArr = new string[][] { Globals.BMP, Globals.EXE, Globals.PSW }[Globals.viewWhich];
               }
               break;
 
@@ -690,7 +698,7 @@ namespace CymeDex
 
     private void menuItem31_Click(object sender, System.EventArgs e)
     {
-      string callerDir = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\Languages\\";
+      string callerDir = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Languages\\";
       callerDir = callerDir.Replace("\\\\", "\\");
       Lang l = new Lang(callerDir);
       l.ShowDialog();
@@ -1880,7 +1888,7 @@ namespace CymeDex
     /// </summary>
     private void ChangeLanguages()
     {
-      string LangDir = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\Languages\\";
+      string LangDir = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Languages\\";
       LangDir = LangDir.Replace("\\\\", "\\");
       Languages l = new Languages(LangDir);
       string left = "MainFrm-";

@@ -406,7 +406,7 @@ namespace CymeDex
         /// </summary>
         private void ChangeLanguages()
         {
-            String LANG_DIR = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\Languages\\";
+            String LANG_DIR = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\Languages\\";
             // Collapses doubled backslashes left where the directory name and the appended
             // separator meet.
             LANG_DIR = LANG_DIR.Replace("\\\\", "\\");

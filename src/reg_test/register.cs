@@ -172,7 +172,7 @@ namespace reg_test
 		{
 			// Strings come from the Languages folder beside the executable, using the prefix
 			// below.
-			String LANG_DIR = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\Languages\\";
+			String LANG_DIR = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\Languages\\";
 			LANG_DIR=LANG_DIR.Replace("\\\\","\\");
 			String LangFile=LANG_DIR;
 			String pr="REG-2-";

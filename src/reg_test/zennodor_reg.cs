@@ -213,7 +213,7 @@ namespace reg_test
 		#region Private functions
 		private void ChangeLanguage()
 		{
-			string location=System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase)+"\\Languages\\";
+			string location=System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location)+"\\Languages\\";
 			location=location.Replace("\\\\","\\");
 			string fileLocation=location;
                   
