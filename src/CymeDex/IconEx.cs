@@ -102,8 +102,8 @@ namespace CymeDex{
 
 			// Assumes 32-bit handles, as on the devices this runs on.
 			IntPtr IconPtr = new System.IntPtr (System.BitConverter.ToInt32(FileInfoByteArray, 0));
-			// GetIcon is passed true, so this "small" icon is rendered at 32x32.
-			Icon SentIcon = new Icon (new System.IO.MemoryStream(GetIcon (IconPtr, true)));
+			// GetIcon is passed false, so the small icon is rendered at 16x16, the size the shell hands it.
+			Icon SentIcon = new Icon (new System.IO.MemoryStream(GetIcon (IconPtr, false)));
 			// The Icon is built from copied bytes, so the shell handle can be destroyed right
 			// after.
 			DestroyIcon (IconPtr);
@@ -278,6 +278,7 @@ namespace CymeDex{
 			private uint dwBytesInRes, dwImageOffset;
 		}
 
+		[StructLayout(LayoutKind.Sequential)]
 		private class BITMAPINFOHEADER
 		{			
 			public uint biSize;
