@@ -308,6 +308,9 @@ namespace CymeDex
       this.toolBar1.Buttons.AddRange(new System.Windows.Forms.ToolBarButton[] {
       this.backTBB, this.upTBB, this.newFolderTBB, this.DeleteTBB});
       this.toolBar1.ImageList = this.imgLst;
+      // Below the list, where the handheld keeps it in the menu bar; at the top the location box
+      // and the tree cover it.
+      this.toolBar1.Dock = System.Windows.Forms.DockStyle.Bottom;
       this.toolBar1.ButtonClick += new System.Windows.Forms.ToolBarButtonClickEventHandler(this.toolBar1_ButtonClick);
 
       this.backTBB.ImageIndex = 0;
@@ -451,7 +454,7 @@ namespace CymeDex
       // MainFrm
       // 
       this.BackColor = System.Drawing.Color.Gainsboro;
-      this.ClientSize = new System.Drawing.Size(234, 272);
+      this.ClientSize = new System.Drawing.Size(234, 300);
 
       this.Controls.Add(this.panRename);
       this.Controls.Add(this.ascendImage);
@@ -1143,8 +1146,8 @@ namespace CymeDex
     }
 
     /// <summary>
-    /// Rebuilds the children of node from disk, sorted by name. Existing child nodes are dropped
-    /// together with their expanded state.
+    /// Rebuilds the children of node from disk, sorted by name. Child nodes of folders that still
+    /// exist are kept, so the nodes that the history holds stay in the tree.
     /// </summary>
     private void addNode(TreeNode node)
     {
@@ -1154,6 +1157,9 @@ namespace CymeDex
         // Collapses the double separator that FullPath produces below the root node "\".
         Path = node.FullPath.Replace("\\\\", "\\");
         DirectoryInfo di = new DirectoryInfo(Path);
+        Hashtable kept = new Hashtable();
+        foreach (TreeNode child in node.Nodes)
+          kept[child.Text] = child;
         node.Nodes.Clear();
         string[] si = new string[di.GetDirectories().Length];
 
@@ -1165,7 +1171,7 @@ namespace CymeDex
         }
         Array.Sort(si);
         foreach (string s in si)
-          node.Nodes.Add(s);
+          node.Nodes.Add(kept.Contains(s) ? (TreeNode)kept[s] : new TreeNode(s));
       }
       catch (Exception exp)
       {

@@ -84,7 +84,7 @@ namespace CymeDex
           else if (wrapperX.sortColumn == 2) // Sort based on date time
               return (new CaseInsensitiveComparer()).Compare(dt1, dt2) * (ascending ? 1 : -1);
           else
-              return (new CaseInsensitiveComparer()).Compare( stringY, stringX ) * (ascending ? 1 : -1);
+              return (new CaseInsensitiveComparer()).Compare( stringX, stringY ) * (ascending ? 1 : -1);
         }
 
       #endregion

@@ -26,7 +26,6 @@ namespace Explorer.Tests
         [Fact]
         public void OkSetsTheFiltersAndTheNextStartReadsThemBack()
         {
-            using (MainFrm form = Ui.Start())
             using (new Dialogs(options =>
             {
                 ((CheckBox)Ui.Control(options, "chHidden")).Checked = true;
@@ -37,12 +36,15 @@ namespace Explorer.Tests
                 ((Button)Ui.Control(options, "butOK")).PerformClick();
             }))
             {
-                Ui.Click(form, "menuItem29");
-                Ui.WaitListing(form);
+                using (MainFrm form = Ui.Start())
+                {
+                    Ui.Click(form, "menuItem29");
+                    Ui.WaitListing(form);
+                }
+                Globals.viewHidden = Globals.viewOnly = Globals.viewOnlySelection = false;
+                Globals.ExtensionsArr = new[] { "" };
+                Ui.Start().Dispose();
             }
-            Globals.viewHidden = Globals.viewOnly = Globals.viewOnlySelection = false;
-            Globals.ExtensionsArr = new[] { "" };
-            Ui.Start().Dispose();
             Assert.True(Globals.viewHidden);
             Assert.False(Globals.viewSystem);
             Assert.True(Globals.viewOnly);
@@ -56,6 +58,7 @@ namespace Explorer.Tests
         public void ListingFiltersFollowHiddenSystemGroupAndExtension()
         {
             string dir = Ui.NewFolder("a.bmp", "b.exe", "c.txt", "d.dll", "e", ".f.txt");
+            using (new Dialogs())
             using (MainFrm form = Ui.Start())
             {
                 Func<string> visible = () => string.Join(" ", Directory.GetFiles(dir).Select(f => new FileInfo(f))

@@ -47,10 +47,10 @@ namespace Explorer.Tests
         [Fact]
         public void LaterStartAsksToRegisterNamingTheExpiryAndRunsOn()
         {
-            Ui.Start().Dispose();
             using (Dialogs dialogs = new Dialogs(registration => registration.Close(), "Yes"))
             using (MainFrm form = new MainFrm())
             {
+                Ui.Start().Dispose();
                 form.Show();
                 Ui.WaitListing(form);
                 Assert.Contains(" expires in " + DateTime.Today.AddDays(15), dialogs.Messages[0]);
@@ -62,10 +62,10 @@ namespace Explorer.Tests
         [Fact]
         public void ExpiredTrialDeclinedEndsTheProgram()
         {
-            Ui.Start().Dispose();
-            Ui.TrialKey().SetValue("Exp Date", Day(-1));
             using (Dialogs dialogs = new Dialogs("No"))
             {
+                Ui.Start().Dispose();
+                Ui.TrialKey().SetValue("Exp Date", Day(-1));
                 Assert.True(RunEnds(new MainFrm()));
                 Assert.Contains("has expired", Assert.Single(dialogs.Messages));
             }
@@ -74,10 +74,10 @@ namespace Explorer.Tests
         [Fact]
         public void ClockSetBackIsRefusedAndEndsTheProgram()
         {
-            Ui.Start().Dispose();
-            Ui.TrialKey().SetValue("Last Date", Day(2));
             using (Dialogs dialogs = new Dialogs())
             {
+                Ui.Start().Dispose();
+                Ui.TrialKey().SetValue("Last Date", Day(2));
                 Assert.True(RunEnds(new MainFrm()));
                 Assert.StartsWith("Date has been Changed", Assert.Single(dialogs.Messages));
             }
@@ -87,7 +87,6 @@ namespace Explorer.Tests
         public void RegistrationRefusesWrongAndEmptyKeysResetsAndHelps()
         {
             bool emptied = false;
-            using (MainFrm form = Ui.Start())
             using (Dialogs dialogs = new Dialogs(registration =>
             {
                 Ui.Control(registration, "txtKey").Text = "ABCD";
@@ -100,6 +99,7 @@ namespace Explorer.Tests
                 ((Button)Ui.Control(registration, "butHelp")).PerformClick();
                 registration.Close();
             }))
+            using (MainFrm form = Ui.Start())
             {
                 Ui.Click(form, "menuItem5");
                 Assert.True(emptied);

@@ -73,6 +73,21 @@ namespace Explorer.Tests
             return owner.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(owner, args);
         }
 
+        /// <summary>Calls a control's protected On... method, as the event it raises comes in.</summary>
+        public static void Raise(Control control, string method, EventArgs args)
+        {
+            Type type = control.GetType();
+            while (type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly) == null)
+                type = type.BaseType;
+            type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly).Invoke(control, new object[] { args });
+        }
+
+        public static void Toolbar(MainFrm form, string button)
+        {
+            Raise(Get<ToolBar>(form, "toolBar1"), "OnButtonClick", new ToolBarButtonClickEventArgs(Get<ToolBarButton>(form, button)));
+            WaitListing(form);
+        }
+
         public static void Click(object form, string menuItem)
         {
             Get<MenuItem>(form, menuItem).PerformClick();
@@ -124,12 +139,14 @@ namespace Explorer.Tests
             return List(form).Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
         }
 
-        /// <summary>Focuses the list item with this name, as a tap on it does.</summary>
-        public static void Focus(MainFrm form, string name)
+        /// <summary>Focuses the list item with this name; with choose, selects it too, as a tap does.</summary>
+        public static void Focus(MainFrm form, string name, bool choose = false)
         {
             ListView list = List(form);
             list.Focus();
-            list.FocusedItem = list.Items.Cast<ListViewItem>().First(i => i.Text == name);
+            ListViewItem item = list.Items.Cast<ListViewItem>().First(i => i.Text == name);
+            list.FocusedItem = item;
+            item.Selected = choose;
         }
 
         public static Control Control(Form form, string field)

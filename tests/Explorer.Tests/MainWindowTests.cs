@@ -1,0 +1,190 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using CymeDex;
+using Xunit;
+
+namespace Explorer.Tests
+{
+    public class MainWindowTests
+    {
+        static TreeView Tree(MainFrm form)
+        {
+            return Ui.Get<TreeView>(form, "tvExplorer");
+        }
+
+        static string Column(MainFrm form, int column)
+        {
+            return string.Join(" ", Ui.List(form).Items.Cast<ListViewItem>().Select(i => i.SubItems[column].Text));
+        }
+
+        [Fact]
+        public void SelectingAFolderRebuildsItsChildrenShowsItsPathAndListsItSized()
+        {
+            string dir = Ui.NewFolder("zz/", "aa/", "small.txt");
+            File.WriteAllBytes(Path.Combine(dir, "k.bin"), new byte[2560]);
+            File.WriteAllBytes(Path.Combine(dir, "m.bin"), new byte[1572864]);
+            using (new Dialogs())
+            using (MainFrm form = Ui.Start())
+            {
+                Ui.Open(form, dir);
+                Assert.Equal(new[] { "aa", "zz" }, Tree(form).SelectedNode.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                string location = Ui.Get<TextBox>(form, "tbLocation").Text;
+                Assert.Equal("\\...~" + dir.Replace('/', '\\').Substring(dir.Length - 30), location);
+                Assert.Equal("aa zz k.bin m.bin small.txt", Column(form, 0));
+                Assert.Equal("  2.5 KB 1.5 MB 9 bytes", Column(form, 1));
+                Assert.Equal("Folder Folder .bin .bin .txt", Column(form, 3));
+            }
+        }
+
+        [Fact]
+        public void PathsPast35CharactersAreShortenedAndDoubleSeparatorsCollapsed()
+        {
+            using (new Dialogs())
+            using (MainFrm form = Ui.Start())
+            {
+                Assert.Equal("\\tmp\\a", Ui.Call(form, "getFormatedPath", "\\\\tmp\\a"));
+                string path = "\\\\" + new string('x', 20) + "\\" + new string('y', 13);
+                Assert.Equal(36, path.Length);
+                Assert.Equal("\\...~" + path.Substring(6), Ui.Call(form, "getFormatedPath", path));
+            }
+        }
+
+        [Fact]
+        public void BackUpAndChoosingInTheListMoveThroughFoldersStoppingAtTheRoot()
+        {
+            string dir = Ui.NewFolder("sub/", "run.sh");
+            string marker = Path.Combine(dir, "ran");
+            File.WriteAllText(Path.Combine(dir, "run.sh"), "#!/bin/sh\ntouch '" + marker + "'\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(dir, "run.sh")).WaitForExit();
+            using (Dialogs dialogs = new Dialogs())
+            using (MainFrm form = Ui.Start())
+            {
+                Rectangle toolbar = Ui.Get<ToolBar>(form, "toolBar1").Bounds;
+                Assert.DoesNotContain(new Control[] { Ui.Get<TextBox>(form, "tbLocation"), Tree(form), Ui.List(form) }, c => c.Bounds.IntersectsWith(toolbar));
+                Ui.Open(form, dir);
+                Ui.Focus(form, "run.sh", true);
+                Ui.Focus(form, "sub", true);
+                Ui.WaitListing(form);
+                Assert.Equal("sub", Tree(form).SelectedNode.Text);
+                Ui.Toolbar(form, "backTBB");
+                Assert.Equal(Path.GetFileName(dir), Tree(form).SelectedNode.Text);
+                Ui.Toolbar(form, "upTBB");
+                Assert.Equal(Path.GetFileName(Ui.Store), Tree(form).SelectedNode.Text);
+                Ui.Toolbar(form, "backTBB");
+                Assert.EndsWith(Path.GetFileName(dir), Ui.Get<TextBox>(form, "tbLocation").Text);
+                Tree(form).SelectedNode = Tree(form).Nodes[0];
+                Ui.WaitListing(form);
+                Ui.Toolbar(form, "upTBB");
+                Ui.Toolbar(form, "backTBB");
+                Assert.Same(Tree(form).Nodes[0], Tree(form).SelectedNode);
+                Assert.Empty(dialogs.Messages);
+            }
+            for (int wait = 0; wait < 100 && !File.Exists(marker); wait++)
+                System.Threading.Thread.Sleep(50);
+            Assert.True(File.Exists(marker));
+        }
+
+        [Fact]
+        public void TheHistoryKeepsTheLastTenFolders()
+        {
+            TreeNode[] nodes = Enumerable.Range(0, 12).Select(i => new TreeNode("n" + i)).ToArray();
+            TreeNodeArray history = new TreeNodeArray(nodes[0]);
+            foreach (TreeNode node in nodes.Skip(1))
+                history.AddNewNode(node);
+            string back = string.Join(" ", Enumerable.Range(0, 10).Select(i => history.GetPreviousNode().Text));
+            Assert.Equal("n10 n9 n8 n7 n6 n5 n4 n3 n2 n2", back);
+        }
+
+        [Fact]
+        public void ViewMenuSwitchesTheListsView()
+        {
+            using (new Dialogs())
+            using (MainFrm form = Ui.Start())
+            {
+                ListView list = Ui.List(form);
+                Ui.Click(form, "menuItem15");
+                Assert.Equal(View.LargeIcon, list.View);
+                Assert.Same(Ui.Get<ImageList>(form, "ilLargeIcons"), list.LargeImageList);
+                Ui.Click(form, "menuItem13");
+                Assert.Equal(View.SmallIcon, list.View);
+                Ui.Click(form, "menuItem14");
+                Assert.Equal(View.List, list.View);
+                Ui.Click(form, "menuItem12");
+                Assert.Equal(View.Details, list.View);
+            }
+        }
+
+        [Fact]
+        public void SortingByEachColumnKeepsFoldersFirstAndEachRepeatReverses()
+        {
+            string dir = Ui.NewFolder("b/", "a/", "y.txt", "x.zip", "z.bmp");
+            File.WriteAllBytes(Path.Combine(dir, "y.txt"), new byte[30]);
+            File.WriteAllBytes(Path.Combine(dir, "z.bmp"), new byte[10]);
+            File.WriteAllBytes(Path.Combine(dir, "x.zip"), new byte[20]);
+            File.SetLastWriteTime(Path.Combine(dir, "z.bmp"), new DateTime(2020, 1, 3));
+            File.SetLastWriteTime(Path.Combine(dir, "y.txt"), new DateTime(2020, 1, 1));
+            File.SetLastWriteTime(Path.Combine(dir, "x.zip"), new DateTime(2020, 1, 2));
+            using (new Dialogs())
+            using (MainFrm form = Ui.Start())
+            {
+                Ui.Open(form, dir);
+                Ui.Click(form, "menuItem19");
+                Assert.Equal("a b x.zip y.txt z.bmp", Column(form, 0));
+                Ui.Raise(Ui.List(form), "OnColumnClick", new ColumnClickEventArgs(0));
+                Assert.Equal("b a z.bmp y.txt x.zip", Column(form, 0));
+                Ui.Click(form, "menuItem18");
+                Assert.Equal("b a z.bmp x.zip y.txt", Column(form, 0));
+                Ui.Raise(Ui.List(form), "OnColumnClick", new ColumnClickEventArgs(1));
+                Assert.Equal("b a y.txt x.zip z.bmp", Column(form, 0));
+                Ui.Click(form, "menuItem20");
+                Assert.Equal("b a y.txt x.zip z.bmp", Column(form, 0));
+                Ui.Click(form, "menuItem20");
+                Assert.Equal("b a z.bmp x.zip y.txt", Column(form, 0));
+                Ui.Click(form, "menuItem36");
+                Assert.Equal("b a z.bmp y.txt x.zip", Column(form, 0));
+                Ui.Raise(Ui.List(form), "OnColumnClick", new ColumnClickEventArgs(3));
+                Assert.Equal("b a x.zip y.txt z.bmp", Column(form, 0));
+            }
+        }
+
+        [Fact]
+        public void RefreshRereadsTheDiskFromTheParentFolder()
+        {
+            string dir = Ui.NewFolder();
+            using (new Dialogs())
+            using (MainFrm form = Ui.Start())
+            {
+                Ui.Open(form, dir);
+                Directory.CreateDirectory(Path.Combine(Ui.Store, "late"));
+                Ui.Click(form, "menuItem33");
+                Ui.WaitListing(form);
+                Assert.Equal(Path.GetFileName(Ui.Store), Tree(form).SelectedNode.Text);
+                Assert.Contains("late", Ui.Names(form));
+                Assert.Contains("late", Tree(form).SelectedNode.Nodes.Cast<TreeNode>().Select(n => n.Text));
+            }
+        }
+
+        [Fact]
+        public void DraggingTheStripResizesTreeAndListAndExitCloses()
+        {
+            using (new Dialogs())
+            {
+                MainFrm form = Ui.Start();
+                TreeView tree = Tree(form);
+                ListView list = Ui.List(form);
+                int treeHeight = tree.Height, listTop = list.Top, listBottom = list.Bottom;
+                Ui.Raise(form, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 100, tree.Bottom + 2, 0));
+                Ui.Raise(form, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 100, tree.Bottom + 22, 0));
+                Ui.Raise(form, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 100, tree.Bottom + 22, 0));
+                Assert.Equal(treeHeight + 20, tree.Height);
+                Assert.Equal(listTop + 20, list.Top);
+                Assert.Equal(listBottom, list.Bottom);
+                Ui.Click(form, "menuItem3");
+                Assert.True(form.IsDisposed);
+            }
+        }
+    }
+}
