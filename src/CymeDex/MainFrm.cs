@@ -1225,12 +1225,17 @@ namespace CymeDex
     }
 
     /// <summary>
-    /// The try only checks that a list item is focused. With none, nothing happens.
+    /// The try only checks that a list item is focused. With none, or with none selected, nothing
+    /// happens.
     /// </summary>
     private void lvFiles_SelectedIndexChanged(object sender, System.EventArgs e)
     {
       try
       {
+        // Here the event also comes when the chosen item is removed, with the focus left on
+        // another item that nobody chose.
+        if (this.lvFiles.SelectedItems.Count == 0)
+          return;
         string PathToFile = this.lvFiles.Items[this.lvFiles.FocusedItem.Index].Text;
         string FullPathToFile = tvExplorer.SelectedNode.FullPath + "\\" + this.lvFiles.Items[this.lvFiles.FocusedItem.Index].Text;
         FullPathToFile = FullPathToFile.Replace("\\\\", "\\");
@@ -1494,8 +1499,8 @@ namespace CymeDex
         {
           DirectoryInfo dirDeleter = new DirectoryInfo(pathToFileOrFolderToCopy);
 
-          // Refuses to paste a folder into one of its own subfolders.
-          if (!canPasteDir(PathToFile, pathToFileOrFolderToCopy))
+          // Refuses to paste a folder into itself or into one of its own subfolders.
+          if (!canPasteDir(destination, pathToFileOrFolderToCopy))
           {
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
             MessageBox.Show(strMess16, "Info", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
@@ -1584,12 +1589,14 @@ namespace CymeDex
     /// Walks up from the parent of targetDir and returns false when one of those parents equals
     /// sourceDir. It returns true once a parent does not exist or is shorter than sourceDir.
     /// Example: for target "\A\B\C" and source "\A", "\A\B" differs, then "\A" matches, so the
-    /// result is false. Any error also returns false.
+    /// result is false. sourceDir is compared in the full form that FileInfo gives the parents. Any
+    /// error also returns false.
     /// </summary>
     private bool canPasteDir(string targetDir, string sourceDir)
     {
       try
       {
+        sourceDir = new DirectoryInfo(sourceDir).FullName;
         System.IO.FileInfo fi = new System.IO.FileInfo(targetDir);
         if (!fi.Directory.Exists)
           return true;

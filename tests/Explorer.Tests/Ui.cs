@@ -91,6 +91,8 @@ namespace Explorer.Tests
         public static void Click(object form, string menuItem)
         {
             Get<MenuItem>(form, menuItem).PerformClick();
+            if (form is MainFrm)
+                WaitListing((MainFrm)form);
         }
 
         public static void Pump(int milliseconds)
