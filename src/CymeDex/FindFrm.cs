@@ -66,7 +66,7 @@ namespace CymeDex
             this.butView = new System.Windows.Forms.Button();
             // butOK
             this.butOK.Location = new System.Drawing.Point(110, 240);
-            this.butOK.Size = new System.Drawing.Size(45, 20);
+            this.butOK.Size = new System.Drawing.Size(45, 22);
             this.butOK.Text = "OK";
             this.butOK.Click += new System.EventHandler(this.butOK_Click);
             // lvFindFiles
@@ -102,12 +102,12 @@ namespace CymeDex
             this.tbFind.Text = "";
             // butNewSearch
             this.butNewSearch.Location = new System.Drawing.Point(5, 240);
-            this.butNewSearch.Size = new System.Drawing.Size(100, 20);
+            this.butNewSearch.Size = new System.Drawing.Size(100, 22);
             this.butNewSearch.Text = "New Search";
             this.butNewSearch.Click += new System.EventHandler(tbNewSearch_Click);
             // butView
             this.butView.Location = new System.Drawing.Point(160, 240);
-            this.butView.Size = new System.Drawing.Size(65, 20);
+            this.butView.Size = new System.Drawing.Size(65, 22);
             this.butView.Text = "View";
             this.butView.Click += new System.EventHandler(this.button1_Click);
             // FindFrm
@@ -170,8 +170,10 @@ namespace CymeDex
 
                 string[] entries = Directory.GetFileSystemEntries(src);
                 FileInfo fi;
-                foreach (string element in entries)
+                foreach (string entry in entries)
                 {
+                    // Here entries under the root come back as "\/name", a doubled separator too.
+                    string element = entry.Replace("\\/", "\\");
                     // Paths built under the root can come back with a doubled separator;
                     // collapsing it keeps names and the Directory.Exists test consistent.
                     fi = new FileInfo(element.Replace("\\\\", "\\"));
@@ -183,8 +185,10 @@ namespace CymeDex
                             && (fi.Name.ToLower().IndexOf(FileToSearch.ToLower(), 0, fi.Name.Length) > -1))
                             addNewItem(element.Replace("\\\\", "\\"));
 
-                        // Folders are searched recursively whether or not their own name matched.
-                        searchDirectories(element.Replace("\\\\", "\\"), FileToSearch);
+                        // Folders are searched recursively whether or not their own name matched;
+                        // links are not followed, as here they can lead back up the tree.
+                        if ((fi.Attributes & FileAttributes.ReparsePoint) == 0)
+                            searchDirectories(element.Replace("\\\\", "\\"), FileToSearch);
 
                     }
                     else
@@ -275,7 +279,15 @@ namespace CymeDex
             if (Directory.Exists(strFile))
                 Close();
             
-            System.Diagnostics.Process.Start(strFile);
+            // As in the main list, what the shell cannot open shows the reason.
+            try
+            {
+                System.Diagnostics.Process.Start(strFile);
+            }
+            catch (Exception exp)
+            {
+                MessageBox.Show(exp.Message, "lvFindFiles_SelectedIndexChanged");
+            }
             
         }
 

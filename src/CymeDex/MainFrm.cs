@@ -136,8 +136,7 @@ namespace CymeDex
       this.iconSmall = this.Icon;
       this.iconLarge = this.Icon;
       CustomInit();
-      // The column headers were built in CustomInit from the strCol* values before this call
-      // replaces them.
+      // The column headers built in CustomInit take the language's texts here.
       ChangeLanguages();
       this.threadAddFiles = new Thread(new ThreadStart(UpdateListView));
     }
@@ -1909,6 +1908,10 @@ namespace CymeDex
       strColType = l.GetFromStringTable(left + "strColType");
       strColSize = l.GetFromStringTable(left + "strColSize");
       strColModified = l.GetFromStringTable(left + "strColModified");
+      lvFiles.Columns[0].Text = strColName;
+      lvFiles.Columns[1].Text = strColSize;
+      lvFiles.Columns[2].Text = strColModified;
+      lvFiles.Columns[3].Text = strColType;
       strMess1 = l.GetFromStringTable(left + "strMess1");
       strMess2 = l.GetFromStringTable(left + "strMess2");
       strMess3 = l.GetFromStringTable(left + "strMess3");
