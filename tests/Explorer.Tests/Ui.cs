@@ -24,6 +24,7 @@ namespace Explorer.Tests
         static Ui()
         {
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Store, "registry"));
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(Store, true);
         }
 
         /// <summary>Makes a new folder holding the given entries: a name ending in / is a folder.</summary>
