@@ -35,7 +35,7 @@ namespace Explorer.Tests
                 Ui.Open(form, dir);
                 Ui.Focus(form, "a.txt");
                 Ui.Click(form, "menuItem30");
-                Ui.Get<TreeView>(form, "tvExplorer").Focus();
+                Ui.Tree(form).Focus();
                 Ui.Click(form, "menuItem46");
             }
             System.Func<string, string> cut = location => location.Length < 30 ? location : location.Substring(0, 29) + "~";

@@ -8,11 +8,6 @@ namespace Explorer.Tests
 {
     public class EditTests
     {
-        static TreeView Tree(MainFrm form)
-        {
-            return Ui.Get<TreeView>(form, "tvExplorer");
-        }
-
         static void Press(Form form, string button)
         {
             ((Button)Ui.Control(form, button)).PerformClick();
@@ -27,7 +22,7 @@ namespace Explorer.Tests
             using (MainFrm form = Ui.Start())
             {
                 Ui.Open(form, dir);
-                TreeNode folder = Tree(form).SelectedNode;
+                TreeNode folder = Ui.Tree(form).SelectedNode;
                 Assert.Null(Ui.List(form).FocusedItem);
                 Ui.Toolbar(form, "newFolderTBB");
                 Assert.True(Ui.Control(form, "panNewFolder").Visible);
@@ -81,7 +76,7 @@ namespace Explorer.Tests
                 Ui.Open(form, Path.Combine(dir, "sub"));
                 Ui.Toolbar(form, "DeleteTBB");
                 Assert.False(Directory.Exists(Path.Combine(dir, "sub")));
-                Assert.Equal(Path.GetFileName(dir), Tree(form).SelectedNode.Text);
+                Assert.Equal(Path.GetFileName(dir), Ui.Tree(form).SelectedNode.Text);
                 Assert.Equal(new[] { "Are you sure you want to delete file: 'keep.txt'?", "Access denied",
                     "Are you sure you want to delete file: 'gone.txt'?", "Are you sure you want to delete folder: 'sub'?" }, dialogs.Messages);
             }

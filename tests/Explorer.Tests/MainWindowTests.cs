@@ -10,11 +10,6 @@ namespace Explorer.Tests
 {
     public class MainWindowTests
     {
-        static TreeView Tree(MainFrm form)
-        {
-            return Ui.Get<TreeView>(form, "tvExplorer");
-        }
-
         static string Column(MainFrm form, int column)
         {
             return string.Join(" ", Ui.List(form).Items.Cast<ListViewItem>().Select(i => i.SubItems[column].Text));
@@ -30,7 +25,7 @@ namespace Explorer.Tests
             using (MainFrm form = Ui.Start())
             {
                 Ui.Open(form, dir);
-                Assert.Equal(new[] { "aa", "zz" }, Tree(form).SelectedNode.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.Equal(new[] { "aa", "zz" }, Ui.Tree(form).SelectedNode.Nodes.Cast<TreeNode>().Select(n => n.Text));
                 string location = Ui.Get<TextBox>(form, "tbLocation").Text;
                 Assert.Equal("\\...~" + dir.Replace('/', '\\').Substring(dir.Length - 30), location);
                 Assert.Equal("aa zz k.bin m.bin small.txt", Column(form, 0));
@@ -63,23 +58,23 @@ namespace Explorer.Tests
             using (MainFrm form = Ui.Start())
             {
                 Rectangle toolbar = Ui.Get<ToolBar>(form, "toolBar1").Bounds;
-                Assert.DoesNotContain(new Control[] { Ui.Get<TextBox>(form, "tbLocation"), Tree(form), Ui.List(form) }, c => c.Bounds.IntersectsWith(toolbar));
+                Assert.DoesNotContain(new Control[] { Ui.Get<TextBox>(form, "tbLocation"), Ui.Tree(form), Ui.List(form) }, c => c.Bounds.IntersectsWith(toolbar));
                 Ui.Open(form, dir);
                 Ui.Focus(form, "run.sh", true);
                 Ui.Focus(form, "sub", true);
                 Ui.WaitListing(form);
-                Assert.Equal("sub", Tree(form).SelectedNode.Text);
+                Assert.Equal("sub", Ui.Tree(form).SelectedNode.Text);
                 Ui.Toolbar(form, "backTBB");
-                Assert.Equal(Path.GetFileName(dir), Tree(form).SelectedNode.Text);
+                Assert.Equal(Path.GetFileName(dir), Ui.Tree(form).SelectedNode.Text);
                 Ui.Toolbar(form, "upTBB");
-                Assert.Equal(Path.GetFileName(Ui.Store), Tree(form).SelectedNode.Text);
+                Assert.Equal(Path.GetFileName(Ui.Store), Ui.Tree(form).SelectedNode.Text);
                 Ui.Toolbar(form, "backTBB");
                 Assert.EndsWith(Path.GetFileName(dir), Ui.Get<TextBox>(form, "tbLocation").Text);
-                Tree(form).SelectedNode = Tree(form).Nodes[0];
+                Ui.Tree(form).SelectedNode = Ui.Tree(form).Nodes[0];
                 Ui.WaitListing(form);
                 Ui.Toolbar(form, "upTBB");
                 Ui.Toolbar(form, "backTBB");
-                Assert.Same(Tree(form).Nodes[0], Tree(form).SelectedNode);
+                Assert.Same(Ui.Tree(form).Nodes[0], Ui.Tree(form).SelectedNode);
                 Assert.Empty(dialogs.Messages);
             }
             for (int wait = 0; wait < 100 && !File.Exists(marker); wait++)
@@ -161,9 +156,9 @@ namespace Explorer.Tests
                 Directory.CreateDirectory(Path.Combine(Ui.Store, "late"));
                 Ui.Click(form, "menuItem33");
                 Ui.WaitListing(form);
-                Assert.Equal(Path.GetFileName(Ui.Store), Tree(form).SelectedNode.Text);
+                Assert.Equal(Path.GetFileName(Ui.Store), Ui.Tree(form).SelectedNode.Text);
                 Assert.Contains("late", Ui.Names(form));
-                Assert.Contains("late", Tree(form).SelectedNode.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.Contains("late", Ui.Tree(form).SelectedNode.Nodes.Cast<TreeNode>().Select(n => n.Text));
             }
         }
 
@@ -173,7 +168,7 @@ namespace Explorer.Tests
             using (new Dialogs())
             {
                 MainFrm form = Ui.Start();
-                TreeView tree = Tree(form);
+                TreeView tree = Ui.Tree(form);
                 ListView list = Ui.List(form);
                 int treeHeight = tree.Height, listTop = list.Top, listBottom = list.Bottom;
                 Ui.Raise(form, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 100, tree.Bottom + 2, 0));

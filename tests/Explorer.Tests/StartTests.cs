@@ -20,7 +20,7 @@ namespace Explorer.Tests
             using (Dialogs dialogs = new Dialogs())
             using (MainFrm form = Ui.Start())
             {
-                Assert.Equal("\\", Ui.Get<TreeView>(form, "tvExplorer").Nodes[0].Text);
+                Assert.Equal("\\", Ui.Tree(form).Nodes[0].Text);
                 Ui.Open(form, dir);
                 Assert.Equal(new[] { "adir", "zdir", "a.txt", "b.txt" }, Ui.Names(form));
                 List<string> texts = Items(form.Menu).Concat(Items(Ui.List(form).ContextMenu)).Select(item => item.Text).ToList();

@@ -122,7 +122,7 @@ namespace Explorer.Tests
         /// <summary>Selects a folder in the tree, one level at a time from the root, as a person would.</summary>
         public static void Open(MainFrm form, string path)
         {
-            TreeView tree = Get<TreeView>(form, "tvExplorer");
+            TreeView tree = Tree(form);
             TreeNode node = tree.Nodes[0];
             foreach (string part in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
             {
@@ -130,6 +130,11 @@ namespace Explorer.Tests
                 tree.SelectedNode = node;
                 WaitListing(form);
             }
+        }
+
+        public static TreeView Tree(MainFrm form)
+        {
+            return Get<TreeView>(form, "tvExplorer");
         }
 
         public static ListView List(MainFrm form)
