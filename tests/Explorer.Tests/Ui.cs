@@ -96,16 +96,6 @@ namespace Explorer.Tests
                 WaitListing((MainFrm)form);
         }
 
-        public static void Pump(int milliseconds)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
-            while (DateTime.Now < end)
-            {
-                Application.DoEvents();
-                Thread.Sleep(5);
-            }
-        }
-
         /// <summary>Pumps messages until the main window's listing thread has ended.</summary>
         public static void WaitListing(MainFrm form)
         {
