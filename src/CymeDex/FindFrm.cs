@@ -242,7 +242,7 @@ namespace CymeDex
                 else
                     lvi.SubItems.Add("Folder" );
                 //sub item 3
-                lvi.SubItems.Add(fi.LastAccessTime.ToShortDateString() + " " + fi.LastAccessTime.ToShortTimeString());
+                lvi.SubItems.Add(fi.LastWriteTime.ToShortDateString() + " " + fi.LastWriteTime.ToShortTimeString());
 
                 // Relies on one image added per item in the same order; an early return between
                 // the Add and here would shift every later icon.

@@ -2117,8 +2117,7 @@ namespace CymeDex
             // Examples: 1,572,864 bytes gives "1.5 MB", 2,560 bytes gives "2.5 KB", 900 bytes
             // gives "900 bytes".
             if (fi.Length / 1048576 > 0) lvi.SubItems.Add(Math.Round((fi.Length / 1048576.0), 2).ToString() + " MB"); else if (fi.Length / 1024 > 0 && fi.Length / 1048576 <= 0) lvi.SubItems.Add(Math.Round((fi.Length / 1024.0), 2).ToString() + " KB"); else lvi.SubItems.Add(fi.Length.ToString() + " bytes");
-            // The Modified column is filled from LastAccessTime.
-            lvi.SubItems.Add(fi.LastAccessTime.ToShortDateString() + " " + fi.LastAccessTime.ToShortTimeString());
+            lvi.SubItems.Add(fi.LastWriteTime.ToShortDateString() + " " + fi.LastWriteTime.ToShortTimeString());
             lvi.SubItems.Add(fi.Extension);
             lvi.ImageIndex = index;
             if (closeRequested)

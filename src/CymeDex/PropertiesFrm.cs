@@ -376,8 +376,8 @@ namespace CymeDex
                 {
                     FileInfo f = new FileInfo(s.Replace("\\\\", "\\"));
                     // Subdirectories recurse into the same running total instead of returning a
-                    // value.
-                    if (Directory.Exists(s.Replace("\\\\", "\\"))) this.getDirectorySize(s.Replace("\\\\", "\\"));
+                    // value; links are not walked, as here they can lead back up the tree.
+                    if (Directory.Exists(s.Replace("\\\\", "\\"))) { if ((f.Attributes & FileAttributes.ReparsePoint) == 0) this.getDirectorySize(s.Replace("\\\\", "\\")); }
                     else
                     {
                         try
@@ -387,7 +387,7 @@ namespace CymeDex
                         catch
                         {
                             // When an entry's length cannot be read, it is retried as a directory.
-                            this.getDirectorySize(s.Replace("\\\\", "\\"));
+                            if ((f.Attributes & FileAttributes.ReparsePoint) == 0) this.getDirectorySize(s.Replace("\\\\", "\\"));
                         }
                     }
 

@@ -23,6 +23,7 @@ namespace Explorer.Tests
             string dir = Ui.NewFolder("a.txt", "sub/", "sub/b");
             File.WriteAllBytes(Path.Combine(dir, "a.txt"), new byte[2048]);
             File.WriteAllBytes(Path.Combine(dir, "sub", "b"), new byte[1024]);
+            System.Diagnostics.Process.Start("ln", "-s .. " + Path.Combine(dir, "sub", "up")).WaitForExit();
             List<string> shown = new List<string>();
             using (new Dialogs(properties =>
             {

@@ -122,6 +122,7 @@ namespace Explorer.Tests
             File.SetLastWriteTime(Path.Combine(dir, "z.bmp"), new DateTime(2020, 1, 3));
             File.SetLastWriteTime(Path.Combine(dir, "y.txt"), new DateTime(2020, 1, 1));
             File.SetLastWriteTime(Path.Combine(dir, "x.zip"), new DateTime(2020, 1, 2));
+            foreach (string file in Directory.GetFiles(dir)) File.SetLastAccessTime(file, new DateTime(2021, 6, 1));
             using (new Dialogs())
             using (MainFrm form = Ui.Start())
             {
@@ -138,6 +139,8 @@ namespace Explorer.Tests
                 Assert.Equal("b a y.txt x.zip z.bmp", Column(form, 0));
                 Ui.Click(form, "menuItem20");
                 Assert.Equal("b a z.bmp x.zip y.txt", Column(form, 0));
+                Func<int, string> date = day => new DateTime(2020, 1, day).ToShortDateString() + " " + new DateTime(2020, 1, day).ToShortTimeString();
+                Assert.Equal("  " + date(3) + " " + date(2) + " " + date(1), Column(form, 2));
                 Ui.Click(form, "menuItem36");
                 Assert.Equal("b a z.bmp y.txt x.zip", Column(form, 0));
                 Ui.Raise(Ui.List(form), "OnColumnClick", new ColumnClickEventArgs(3));
