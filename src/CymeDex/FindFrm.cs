@@ -131,9 +131,10 @@ namespace CymeDex
             Cursor.Current = Cursors.WaitCursor;
             if (lvFindFiles.Items.Count > 0)
                 lvFindFiles.Items.Clear();
-            // Reset together with clearing the list so image indexes start again at zero for the
-            // new results.
+            // Reset together with clearing the list and its icons so image indexes start again at
+            // zero for the new results.
             nIndex = 0;
+            ilSmallIcons.Images.Clear();
             // An all-blank query does no search, since every name would contain it.
             if (tbFind.Text.Trim().Length < 1)
             {
@@ -244,14 +245,15 @@ namespace CymeDex
                 //sub item 3
                 lvi.SubItems.Add(fi.LastWriteTime.ToShortDateString() + " " + fi.LastWriteTime.ToShortTimeString());
 
-                // Relies on one image added per item in the same order; an early return between
-                // the Add and here would shift every later icon.
+                // Relies on one image added per item in the same order; the catch below keeps the
+                // index on the next image when a failure comes between the Add and here.
                 lvi.ImageIndex = nIndex;
                 this.lvFindFiles.Items.Add(lvi);
                 nIndex++;
             }
             catch (Exception merr)
             {
+                nIndex = this.ilSmallIcons.Images.Count;
                 MessageBox.Show(merr.Message + "   " + element ,"addNewItem  ");
             }
         }
@@ -262,6 +264,7 @@ namespace CymeDex
             if (lvFindFiles.Items.Count > 0)
                 lvFindFiles.Items.Clear();
             nIndex = 0;
+            ilSmallIcons.Images.Clear();
         }
 
         private void lvFindFiles_SelectedIndexChanged(object sender, System.EventArgs e)

@@ -49,22 +49,24 @@ namespace Explorer.Tests
         {
             string dir = Ui.NewFolder("Report.TXT", "other.txt", "reports/", "reports/old-report.doc");
             System.Diagnostics.Process.Start("ln", "-s .. " + Path.Combine(dir, "reports", "up")).WaitForExit();
-            string found = null, views = null, blank = null, cleared = null;
+            string found = null, views = null, blank = null, cleared = null, icons = null;
             bool closed = false;
             using (Dialogs dialogs = new Dialogs(find =>
             {
                 ListView results = Ui.Get<ListView>(find, "lvFindFiles");
+                ImageList images = Ui.Get<ImageList>(find, "ilSmallIcons");
                 Ui.Call(find, "searchDirectories", dir, "rEpOrt");
                 found = string.Join(" ", results.Items.Cast<ListViewItem>().Select(i => i.Text + "@" + i.SubItems[1].Text + "@" + i.SubItems[2].Text));
                 Button view = (Button)Ui.Control(find, "butView");
                 views = string.Join(" ", Enumerable.Range(0, 3).Select(i => { view.PerformClick(); return results.View.ToString(); }));
                 ((Button)Ui.Control(find, "butNewSearch")).PerformClick();
-                cleared = results.Items.Count + Ui.Control(find, "tbFind").Text;
+                cleared = results.Items.Count + " " + images.Images.Count + Ui.Control(find, "tbFind").Text;
                 Ui.Call(find, "searchDirectories", dir, "rEpOrt");
                 Ui.Control(find, "tbFind").Text = "  ";
                 ((Button)Ui.Control(find, "butOK")).PerformClick();
-                blank = results.Items.Count.ToString();
+                blank = results.Items.Count + " " + images.Images.Count;
                 Ui.Call(find, "searchDirectories", dir, "rEpOrt");
+                icons = string.Join(" ", results.Items.Cast<ListViewItem>().Select(i => i.ImageIndex)) + " of " + images.Images.Count;
                 ListViewItem folder = results.Items.Cast<ListViewItem>().First(i => i.Text == "reports");
                 results.FocusedItem = folder;
                 folder.Selected = true;
@@ -75,8 +77,9 @@ namespace Explorer.Tests
                 Ui.Click(form, "menuItem7");
                 Assert.Equal("Report.TXT@" + dir + "@10 bytes reports@" + dir + "@Folder old-report.doc@" + Path.Combine(dir, "reports") + "@22 bytes", found);
                 Assert.Equal("SmallIcon LargeIcon Details", views);
-                Assert.Equal("0", cleared);
-                Assert.Equal("0", blank);
+                Assert.Equal("0 0", cleared);
+                Assert.Equal("0 0", blank);
+                Assert.Equal("0 1 2 of 3", icons);
                 Assert.True(closed);
                 Assert.Single(dialogs.Messages);
             }
