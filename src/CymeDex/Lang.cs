@@ -135,6 +135,9 @@ namespace CymeDex
 
 		private void LoadLang()
 		{
+			// With no language chosen there is nothing to load.
+			if (txtSelectedLng.Text.Length==0)
+				return;
 			DataSet ds=new DataSet();
 			string namespc="Language";
 			object[] objects=new object[1];
@@ -153,7 +156,8 @@ namespace CymeDex
 			{	
 					objects[0]="lngEnglish";
 					dr.ItemArray=objects;
-					ds.Tables[namespc].Rows.Add(dr);
+					if (dr.RowState==DataRowState.Detached)
+						ds.Tables[namespc].Rows.Add(dr);
 					ds.WriteXml(LocationLangDLL+"language.xml");
                     this.Close();
 			}

@@ -35,6 +35,7 @@ namespace CymeDex
 				return;
 			}
 			m_tbl=m_namespc;
+			m_status=0;
 		}
 		/// <summary>
 		/// Function returns the language
@@ -65,6 +66,9 @@ namespace CymeDex
 		/// <returns></returns>
 		public string GetFromStringTable(string key)
 		{
+			// With no table loaded every text is missing.
+			if (m_asm==null)
+				return "!";
 			ResourceManager rm=new ResourceManager(m_namespc+"."+m_tbl,m_asm);
 			string val=rm.GetString(key);
 			if ( val!=null)
@@ -82,7 +86,16 @@ namespace CymeDex
 		{
 			string language=GetLanguageName(LocationLangDLL);
 			string tbl=language;
-			Assembly asm=Assembly.LoadFrom(LocationLangDLL+language+".dll");
+			Assembly asm;
+			try
+			{
+				asm=Assembly.LoadFrom(LocationLangDLL+language+".dll");
+			}
+			catch(System.Exception )
+			{
+				// As with no table loaded above, every text is missing.
+				return "!";
+			}
 			ResourceManager rm=new ResourceManager(language+"."+tbl,asm);
 			string val=rm.GetString(key);
 			if ( val!=null)

@@ -97,20 +97,22 @@ namespace Explorer.Tests
         }
 
         [Fact]
-        public void ChoosingALanguageWritesLanguageXmlAndChangesTheTextsAtOnceAndAtStart()
+        public void ChoosingALanguageWritesLanguageXmlAndChangesTheTextsAtOnceAndAtStartAndAMissingOneEndsNothing()
         {
             string folder = Path.Combine(Path.GetDirectoryName(typeof(MainFrm).Assembly.Location), "Languages");
             string languageXml = Path.Combine(folder, "language.xml");
             string shipped = File.ReadAllText(languageXml);
             WriteLanguage(folder, "lngTest", new Dictionary<string, string> {
                 { "MainFrm-strColName", "Nom" }, { "MainFrm-menuItem1", "Fichier" }, { "MainFrm-Text", "Explorateur" } });
-            string listed = null;
+            string listed = null, unchosen = null;
             try
             {
                 using (new Dialogs(languages =>
                 {
                     ListBox list = Ui.Get<ListBox>(languages, "lbLang");
                     listed = string.Join(" ", list.Items.Cast<string>().OrderBy(n => n));
+                    ((Button)Ui.Control(languages, "butLoad")).PerformClick();
+                    unchosen = languages.Visible + File.ReadAllText(languageXml);
                     list.SelectedItem = "Test";
                     ((Button)Ui.Control(languages, "butLoad")).PerformClick();
                 }))
@@ -120,6 +122,7 @@ namespace Explorer.Tests
                         Assert.Equal("Name", Ui.List(form).Columns[0].Text);
                         Ui.Click(form, "menuItem31");
                         Assert.Equal("English Test", listed);
+                        Assert.Equal(true + shipped, unchosen);
                         Assert.Contains("lngTest", File.ReadAllText(languageXml));
                         Assert.Equal("Nom", Ui.List(form).Columns[0].Text);
                         Assert.Equal("Fichier", Ui.Get<MenuItem>(form, "menuItem1").Text);
@@ -127,6 +130,13 @@ namespace Explorer.Tests
                     }
                     using (MainFrm form = Ui.Start())
                         Assert.Equal("Nom", Ui.List(form).Columns[0].Text);
+                }
+                File.WriteAllText(languageXml, shipped.Replace("lngEnglish", "lngMissing"));
+                using (Dialogs dialogs = new Dialogs())
+                using (MainFrm form = Ui.Start())
+                {
+                    Assert.Equal("!", Ui.List(form).Columns[0].Text);
+                    Assert.Equal(new[] { "There was a problem at application startup. Please reinstall." }, dialogs.Messages);
                 }
             }
             finally
