@@ -102,6 +102,7 @@ namespace CymeDex
     private System.Windows.Forms.PictureBox ascendImage;
     private System.Windows.Forms.ImageList ascendImageList;
     private string pathToFileOrFolderToCopy;
+    private string pathToFileOrFolderToRename;
     private System.Windows.Forms.Panel panRename;
     private System.Windows.Forms.Button butRenCancel;
     private System.Windows.Forms.Label label1;
@@ -1058,7 +1059,7 @@ namespace CymeDex
         System.IO.FileSystemInfo[] d_files = d.GetFileSystemInfos();
         foreach (System.IO.FileSystemInfo fi in d_files)
         {
-          if (fi.Attributes == System.IO.FileAttributes.System)   // Check if directory's attribute are System
+          if ((fi.Attributes & System.IO.FileAttributes.System) == System.IO.FileAttributes.System)   // Check if directory's attribute are System
           {
             MessageBox.Show(strMess4, "Info", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
             return false;  //system folder can not be deleted!
@@ -1188,7 +1189,7 @@ namespace CymeDex
     {
       try
       {
-        if (!Globals.viewHidden && fi.Attributes == System.IO.FileAttributes.Hidden) //means there is H attribute
+        if (!Globals.viewHidden && (fi.Attributes & System.IO.FileAttributes.Hidden) == System.IO.FileAttributes.Hidden) //means there is H attribute
         {
           return false;
         }
@@ -1377,16 +1378,17 @@ namespace CymeDex
     {
       try
       {
+        // Takes the item first, so that the check below looks at what is being cut.
+        CopyFile();
         if (pathToFileOrFolderToCopy == "\\Windows" || pathToFileOrFolderToCopy == "\\Storage Card")
         {
           MessageBox.Show(strMess4, "Info", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
           System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
           return;
         }
-        // Set before CopyFile so that the next paste deletes the source once the copy has
-        // succeeded.
+        // Set after CopyFile, which clears it for a plain copy, so that the next paste deletes the
+        // source once the copy has succeeded.
         CutFlag = true;
-        CopyFile();
       }
       catch (System.Exception exp)
       {
@@ -1408,9 +1410,9 @@ namespace CymeDex
         }
         catch { }
         PathToFile = PathToFile.Replace("\\\\", "\\");
-        // Shared with Rename, which stores its target in the same field. A rename started after
-        // Copy or Cut replaces the paste source.
+        // A new source is a plain copy until Cut marks it.
         pathToFileOrFolderToCopy = PathToFile;
+        CutFlag = false;
         menuItem42.Enabled = true;
         menuItem26.Enabled = true;
       }
@@ -1439,9 +1441,9 @@ namespace CymeDex
         DirectoryInfo di = new DirectoryInfo(PathToFile);
         string destination = PathToFile + "\\" + fi.Name;
         destination = destination.Replace("\\\\", "\\");
-        // fi may point at a folder. The Attributes test picks the file or the folder branch, and
-        // fi.Name gives the new name in both.
-        if (fi.Attributes != System.IO.FileAttributes.Directory)
+        // fi may point at a folder. Whether that folder exists picks the file or the folder branch,
+        // whatever other attributes it has, and fi.Name gives the new name in both.
+        if (!Directory.Exists(pathToFileOrFolderToCopy))
         {
           foreach (System.IO.FileInfo fi2 in di.GetFiles())
             if (fi.Name == fi2.Name)
@@ -1629,7 +1631,7 @@ namespace CymeDex
         catch { }
         PathToFile = PathToFile.Replace("\\\\", "\\");
         System.IO.FileInfo fi = new System.IO.FileInfo(PathToFile);
-        if (fi.Attributes != System.IO.FileAttributes.Directory)
+        if (!Directory.Exists(PathToFile))
         {
           // Cancel is the default button, so a stray confirm keeps the file.
           if (DialogResult.OK != MessageBox.Show(strMess10.Replace("##", this.lvFiles.Items[this.lvFiles.FocusedItem.Index].Text), "Info", MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2))
@@ -1754,8 +1756,8 @@ namespace CymeDex
 
     /// <summary>
     /// Opens the rename panel with the name of the focused list item, or of the selected tree
-    /// folder when no item is focused. The target path is kept in pathToFileOrFolderToCopy, the
-    /// same field Copy and Cut use.
+    /// folder when no item is focused. The target path is kept in pathToFileOrFolderToRename, apart
+    /// from the paste source that Copy and Cut keep.
     /// </summary>
     private void Rename()
     {
@@ -1773,7 +1775,7 @@ namespace CymeDex
         PathToFile = PathToFile.Replace("\\\\", "\\");
         System.IO.FileInfo fi1 = new System.IO.FileInfo(PathToFile);
         tbRename.Text = fi1.Name;
-        pathToFileOrFolderToCopy = PathToFile;
+        pathToFileOrFolderToRename = PathToFile;
       }
       catch (Exception exp)
       {
@@ -1822,11 +1824,11 @@ namespace CymeDex
       System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
       try
       {
-        System.IO.FileInfo fi1 = new System.IO.FileInfo(pathToFileOrFolderToCopy);
+        System.IO.FileInfo fi1 = new System.IO.FileInfo(pathToFileOrFolderToRename);
         // An unchanged name, a name with forbidden characters, or one of the two protected folders
         // closes the panel without renaming.
         if (tbRename.Text == fi1.Name || !isNameCorrect(this.tbRename.Text)
-          || pathToFileOrFolderToCopy == "\\Windows" || pathToFileOrFolderToCopy == "\\Storage Card")
+          || pathToFileOrFolderToRename == "\\Windows" || pathToFileOrFolderToRename == "\\Storage Card")
         {
           System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
           this.panRename.Visible = false;
@@ -1839,11 +1841,11 @@ namespace CymeDex
         string pathToFile = fi1.DirectoryName + "\\" + tbRename.Text;
         pathToFile = pathToFile.Replace("\\\\", "\\");
 
-        if (fi1.Attributes != System.IO.FileAttributes.Directory)
+        if (!Directory.Exists(pathToFileOrFolderToRename))
         {
           try
           {
-            System.IO.File.Move(pathToFileOrFolderToCopy, pathToFile);
+            System.IO.File.Move(pathToFileOrFolderToRename, pathToFile);
           }
           catch
           {
@@ -1860,7 +1862,7 @@ namespace CymeDex
         {
           try
           {
-            System.IO.Directory.Move(pathToFileOrFolderToCopy, pathToFile);
+            System.IO.Directory.Move(pathToFileOrFolderToRename, pathToFile);
           }
           catch
           {

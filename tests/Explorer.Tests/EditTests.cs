@@ -62,7 +62,7 @@ namespace Explorer.Tests
         [Fact]
         public void DeleteRemovesAFocusedFileOrTheSelectedFolderOnlyAfterConfirming()
         {
-            string dir = Ui.NewFolder("keep.txt", "gone.txt", "sub/", "sub/inner.txt");
+            string dir = Ui.NewFolder("keep.txt", "gone.txt", ".sub/", ".sub/inner.txt");
             using (Dialogs dialogs = new Dialogs("Cancel", "OK", "OK", "OK"))
             using (MainFrm form = Ui.Start())
             {
@@ -73,19 +73,19 @@ namespace Explorer.Tests
                 Ui.Click(form, "menuItem41");
                 Assert.Equal(new[] { "keep.txt" }, Directory.GetFiles(dir).Select(Path.GetFileName));
                 Assert.DoesNotContain("gone.txt", Ui.Names(form));
-                Ui.Open(form, Path.Combine(dir, "sub"));
+                Ui.Open(form, Path.Combine(dir, ".sub"));
                 Ui.Toolbar(form, "DeleteTBB");
-                Assert.False(Directory.Exists(Path.Combine(dir, "sub")));
+                Assert.False(Directory.Exists(Path.Combine(dir, ".sub")));
                 Assert.Equal(Path.GetFileName(dir), Ui.Tree(form).SelectedNode.Text);
                 Assert.Equal(new[] { "Are you sure you want to delete file: 'keep.txt'?", "Access denied",
-                    "Are you sure you want to delete file: 'gone.txt'?", "Are you sure you want to delete folder: 'sub'?" }, dialogs.Messages);
+                    "Are you sure you want to delete file: 'gone.txt'?", "Are you sure you want to delete folder: '.sub'?" }, dialogs.Messages);
             }
         }
 
         [Fact]
         public void CopyAndCutThenPasteCopyAndMoveFilesAndFolders()
         {
-            string from = Ui.NewFolder("copied.txt", "moved.txt", "tree/", "tree/leaf.txt");
+            string from = Ui.NewFolder("copied.txt", "moved.txt", ".tree/", ".tree/leaf.txt", "cut.txt", "kept.txt");
             string to = Ui.NewFolder();
             using (Dialogs dialogs = new Dialogs())
             using (MainFrm form = Ui.Start())
@@ -100,13 +100,29 @@ namespace Explorer.Tests
                 Ui.Click(form, "menuItem39");
                 Ui.Open(form, to);
                 Ui.Click(form, "menuItem42");
-                Ui.Open(form, Path.Combine(from, "tree"));
+                Ui.Open(form, Path.Combine(from, ".tree"));
                 Ui.Click(form, "menuItem40");
                 Ui.Open(form, to);
                 Ui.Click(form, "menuItem26");
-                Assert.Equal(new[] { "copied.txt", "tree" }, Directory.GetFileSystemEntries(from).Select(Path.GetFileName).OrderBy(n => n));
-                Assert.Equal(new[] { "copied.txt", "moved.txt", "tree" }, Directory.GetFileSystemEntries(to).Select(Path.GetFileName).OrderBy(n => n));
-                Assert.Equal("tree/leaf.txt", File.ReadAllText(Path.Combine(to, "tree", "leaf.txt")));
+                // A later plain Copy, or a Rename that is cancelled, leaves the cut item alone.
+                Ui.Open(form, from);
+                Ui.Focus(form, "cut.txt");
+                Ui.Click(form, "menuItem25");
+                Ui.Focus(form, "kept.txt");
+                Ui.Click(form, "menuItem24");
+                Ui.Open(form, to);
+                Ui.Click(form, "menuItem26");
+                Ui.Open(form, from);
+                Ui.Focus(form, "cut.txt");
+                Ui.Click(form, "menuItem25");
+                Ui.Focus(form, "kept.txt");
+                Ui.Click(form, "menuItem44");
+                Press(form, "butRenCancel");
+                Ui.Open(form, to);
+                Ui.Click(form, "menuItem26");
+                Assert.Equal(new[] { ".tree", "copied.txt", "kept.txt" }, Directory.GetFileSystemEntries(from).Select(Path.GetFileName).OrderBy(n => n, System.StringComparer.Ordinal));
+                Assert.Equal(new[] { ".tree", "copied.txt", "cut.txt", "kept.txt", "moved.txt" }, Directory.GetFileSystemEntries(to).Select(Path.GetFileName).OrderBy(n => n, System.StringComparer.Ordinal));
+                Assert.Equal(".tree/leaf.txt", File.ReadAllText(Path.Combine(to, ".tree", "leaf.txt")));
                 Assert.Empty(dialogs.Messages);
             }
         }
@@ -141,7 +157,7 @@ namespace Explorer.Tests
         [Fact]
         public void RenameRenamesAFileAndAFolderAndLeavesForbiddenOrUnchangedNames()
         {
-            string dir = Ui.NewFolder("old.txt", "folder/");
+            string dir = Ui.NewFolder("old.txt", ".folder/");
             using (Dialogs dialogs = new Dialogs())
             using (MainFrm form = Ui.Start())
             {
@@ -156,7 +172,7 @@ namespace Explorer.Tests
                     Assert.False(Ui.Control(form, "panRename").Visible);
                     Ui.Open(form, dir);
                 }
-                Ui.Open(form, Path.Combine(dir, "folder"));
+                Ui.Open(form, Path.Combine(dir, ".folder"));
                 Ui.Click(form, "menuItem44");
                 Ui.Control(form, "tbRename").Text = "renamed";
                 Press(form, "butRenOK");

@@ -58,6 +58,8 @@ namespace Explorer.Tests
         public void ListingFiltersFollowHiddenSystemGroupAndExtension()
         {
             string dir = Ui.NewFolder("a.bmp", "b.exe", "c.txt", "d.dll", "e", ".f.txt");
+            // Hidden together with another attribute is still hidden.
+            File.SetAttributes(Path.Combine(dir, ".f.txt"), FileAttributes.Hidden | FileAttributes.ReadOnly);
             using (new Dialogs())
             using (MainFrm form = Ui.Start())
             {
