@@ -1985,6 +1985,8 @@ namespace CymeDex
         this.closeRequested = true;
         if (this.ThreadStopped)
         {
+          // Marked running before it starts, so that a second call in the meantime waits for it.
+          this.ThreadStopped = false;
           this.threadAddFiles = new Thread(new ThreadStart(UpdateListView));
           this.threadAddFiles.Start();
           CounterThread++;
@@ -1992,10 +1994,14 @@ namespace CymeDex
         else
         {
           // The old worker is still running. Pumping messages lets its pending Invoke calls finish
-          // so it can reach a closeRequested check. afterSelect then rebuilds the tree children,
-          // records the node again in tnArray and calls back into DoThreading, repeating until
-          // ThreadStopped is true.
-          Application.DoEvents();
+          // so it can reach a closeRequested check, asked again each round, as a worker that has
+          // just started clears it. Once ThreadStopped is true, afterSelect rebuilds the tree
+          // children, records the node in tnArray and calls back into DoThreading.
+          while (!this.ThreadStopped)
+          {
+            this.closeRequested = true;
+            Application.DoEvents();
+          }
           afterSelect();
         }
       }

@@ -313,8 +313,8 @@ namespace CymeDex
                 //labels
                 this.labName.Text = this.fInfo.Name;
                 // Paths of 30 or more characters are cut to 29 and marked with a trailing tilde to
-                // fit the label width.
-                if (fInfo.DirectoryName.Length >= 30) this.labLocation.Text = fInfo.DirectoryName.Substring(0, 29) + "~";
+                // fit the label width. The root has no directory name and shows none.
+                if (fInfo.DirectoryName != null && fInfo.DirectoryName.Length >= 30) this.labLocation.Text = fInfo.DirectoryName.Substring(0, 29) + "~";
                 else this.labLocation.Text = fInfo.DirectoryName;
                 // Only non-directories show their extension as the type; a file with no extension
                 // shows an empty type.
