@@ -33,47 +33,47 @@ namespace CymeDex
     private System.Windows.Forms.TextBox tbLocation;
     private System.Windows.Forms.ToolBarButton upTBB;
     private System.Windows.Forms.ToolBarButton newFolderTBB;
-    private System.Windows.Forms.MenuItem menuItem1;
-    private System.Windows.Forms.MenuItem menuItem2;
-    private System.Windows.Forms.MenuItem menuItem3;
-    private System.Windows.Forms.MenuItem menuItem4;
+    private System.Windows.Forms.MenuItem menuFile;
+    private System.Windows.Forms.MenuItem menuView;
+    private System.Windows.Forms.MenuItem menuExit;
+    private System.Windows.Forms.MenuItem menuFileSeparator2;
     private bool ascendingName = true;
     private bool ascendingSize = true;
     private bool ascendingDate = true;
     private bool ascendingType = true;
-    private System.Windows.Forms.MenuItem menuItem9;
-    private System.Windows.Forms.MenuItem menuItem10;
+    private System.Windows.Forms.MenuItem menuNewFolder;
+    private System.Windows.Forms.MenuItem menuFileSeparator1;
     private string Folder = "Folder";
     private System.Windows.Forms.ToolBarButton backTBB;
     private System.Windows.Forms.ToolBarButton DeleteTBB;
-    private System.Windows.Forms.MenuItem menuItem12;
-    private System.Windows.Forms.MenuItem menuItem14;
-    private System.Windows.Forms.MenuItem menuItem15;
-    private System.Windows.Forms.MenuItem menuItem13;
+    private System.Windows.Forms.MenuItem menuDetails;
+    private System.Windows.Forms.MenuItem menuList;
+    private System.Windows.Forms.MenuItem menuLargeIcons;
+    private System.Windows.Forms.MenuItem menuSmallIcons;
     private System.Windows.Forms.ImageList ilLargeIcons;
     private System.Windows.Forms.ImageList ilSmallIcons;
-    private System.Windows.Forms.MenuItem menuItem16;
-    private System.Windows.Forms.MenuItem menuItem17;
-    private System.Windows.Forms.MenuItem menuItem18;
-    private System.Windows.Forms.MenuItem menuItem19;
-    private System.Windows.Forms.MenuItem menuItem20;
+    private System.Windows.Forms.MenuItem menuViewSeparator1;
+    private System.Windows.Forms.MenuItem menuArrange;
+    private System.Windows.Forms.MenuItem menuBySize;
+    private System.Windows.Forms.MenuItem menuByName;
+    private System.Windows.Forms.MenuItem menuByDate;
     private TreeNodeArray tnArray;
-    private System.Windows.Forms.MenuItem menuItem21;
-    private System.Windows.Forms.MenuItem menuItem22;
-    private System.Windows.Forms.MenuItem menuItem23;
-    private System.Windows.Forms.MenuItem menuItem24;
-    private System.Windows.Forms.MenuItem menuItem25;
-    private System.Windows.Forms.MenuItem menuItem26;
-    private System.Windows.Forms.MenuItem menuItem27;
+    private System.Windows.Forms.MenuItem menuEdit;
+    private System.Windows.Forms.MenuItem menuDelete;
+    private System.Windows.Forms.MenuItem menuEditSeparator1;
+    private System.Windows.Forms.MenuItem menuCopy;
+    private System.Windows.Forms.MenuItem menuCut;
+    private System.Windows.Forms.MenuItem menuPaste;
+    private System.Windows.Forms.MenuItem menuEditSeparator2;
     private bool CutFlag = false;
-    private System.Windows.Forms.MenuItem menuItem29;
-    private System.Windows.Forms.MenuItem menuItem30;
-    private System.Windows.Forms.MenuItem menuItem31;
-    private System.Windows.Forms.MenuItem menuItem32;
-    private System.Windows.Forms.MenuItem menuItem33;
-    private System.Windows.Forms.MenuItem menuItem34;
-    private System.Windows.Forms.MenuItem menuItem5;
-    private System.Windows.Forms.MenuItem menuItem35;
+    private System.Windows.Forms.MenuItem menuOptions;
+    private System.Windows.Forms.MenuItem menuProperties;
+    private System.Windows.Forms.MenuItem menuLanguages;
+    private System.Windows.Forms.MenuItem menuFileSeparator4;
+    private System.Windows.Forms.MenuItem menuRefresh;
+    private System.Windows.Forms.MenuItem menuFileSeparator3;
+    private System.Windows.Forms.MenuItem menuAbout;
+    private System.Windows.Forms.MenuItem menuFileSeparator5;
     private string strColName = "Name";
     private string strColType = "Type";
     private string strColSize = "Size";
@@ -87,7 +87,7 @@ namespace CymeDex
     private System.Windows.Forms.Button butCreateDir;
     private System.Windows.Forms.TextBox panNewFolder1;
     private string strMess3 = "There is already a directory with the same name.";
-    private System.Windows.Forms.MenuItem menuItem36;
+    private System.Windows.Forms.MenuItem menuByType;
     private string strMess4 = "You cannot Cut/Delete/Rename System folders";
     private string strMess5 = "You cannot delete System folders";
     private string strMess6 = "There is already a file with the same name. Do you want to overwrite it?";
@@ -113,17 +113,17 @@ namespace CymeDex
     private string strMess14 = "File can not be renamed. Make sure file is not write-protected or in use.";
     private string strMess15 = "Directory can not be renamed. Make sure directory is not write-protected or in use.";
     private string strMess16 = "Directory can not be Copied. Make sure directory is not write-protected or in use.";
-    private System.Windows.Forms.MenuItem menuItem37;
-    private System.Windows.Forms.MenuItem menuItem39;
-    private System.Windows.Forms.MenuItem menuItem40;
-    private System.Windows.Forms.MenuItem menuItem42;
-    private System.Windows.Forms.MenuItem menuItem41;
-    private System.Windows.Forms.MenuItem menuItem44;
-    private System.Windows.Forms.MenuItem menuItem46;
+    private System.Windows.Forms.MenuItem contextOpen;
+    private System.Windows.Forms.MenuItem contextCut;
+    private System.Windows.Forms.MenuItem contextCopy;
+    private System.Windows.Forms.MenuItem contextPaste;
+    private System.Windows.Forms.MenuItem contextDelete;
+    private System.Windows.Forms.MenuItem contextRename;
+    private System.Windows.Forms.MenuItem contextProperties;
     private System.Windows.Forms.ContextMenu contextMenu1;
-    private System.Windows.Forms.MenuItem menuItem38;
-    private System.Windows.Forms.MenuItem menuItem6;
-    private System.Windows.Forms.MenuItem menuItem7;
+    private System.Windows.Forms.MenuItem contextNewFolder;
+    private System.Windows.Forms.MenuItem menuViewSeparator2;
+    private System.Windows.Forms.MenuItem menuSearch;
     private System.Windows.Forms.ImageList imageList1;
     
     public MainFrm()
@@ -159,39 +159,39 @@ namespace CymeDex
     {
       System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(MainFrm));
       this.mainMenu1 = new System.Windows.Forms.MainMenu();
-      this.menuItem1 = new System.Windows.Forms.MenuItem();
-      this.menuItem9 = new System.Windows.Forms.MenuItem();
-      this.menuItem10 = new System.Windows.Forms.MenuItem();
-      this.menuItem33 = new System.Windows.Forms.MenuItem();
-      this.menuItem4 = new System.Windows.Forms.MenuItem();
-      this.menuItem29 = new System.Windows.Forms.MenuItem();
-      this.menuItem30 = new System.Windows.Forms.MenuItem();
-      this.menuItem34 = new System.Windows.Forms.MenuItem();
-      this.menuItem31 = new System.Windows.Forms.MenuItem();
-      this.menuItem32 = new System.Windows.Forms.MenuItem();
-      this.menuItem5 = new System.Windows.Forms.MenuItem();
-      this.menuItem35 = new System.Windows.Forms.MenuItem();
-      this.menuItem3 = new System.Windows.Forms.MenuItem();
-      this.menuItem21 = new System.Windows.Forms.MenuItem();
-      this.menuItem22 = new System.Windows.Forms.MenuItem();
-      this.menuItem23 = new System.Windows.Forms.MenuItem();
-      this.menuItem24 = new System.Windows.Forms.MenuItem();
-      this.menuItem25 = new System.Windows.Forms.MenuItem();
-      this.menuItem26 = new System.Windows.Forms.MenuItem();
-      this.menuItem27 = new System.Windows.Forms.MenuItem();
-      this.menuItem2 = new System.Windows.Forms.MenuItem();
-      this.menuItem12 = new System.Windows.Forms.MenuItem();
-      this.menuItem14 = new System.Windows.Forms.MenuItem();
-      this.menuItem15 = new System.Windows.Forms.MenuItem();
-      this.menuItem13 = new System.Windows.Forms.MenuItem();
-      this.menuItem16 = new System.Windows.Forms.MenuItem();
-      this.menuItem17 = new System.Windows.Forms.MenuItem();
-      this.menuItem19 = new System.Windows.Forms.MenuItem();
-      this.menuItem18 = new System.Windows.Forms.MenuItem();
-      this.menuItem20 = new System.Windows.Forms.MenuItem();
-      this.menuItem36 = new System.Windows.Forms.MenuItem();
-      this.menuItem6 = new System.Windows.Forms.MenuItem();
-      this.menuItem7 = new System.Windows.Forms.MenuItem();
+      this.menuFile = new System.Windows.Forms.MenuItem();
+      this.menuNewFolder = new System.Windows.Forms.MenuItem();
+      this.menuFileSeparator1 = new System.Windows.Forms.MenuItem();
+      this.menuRefresh = new System.Windows.Forms.MenuItem();
+      this.menuFileSeparator2 = new System.Windows.Forms.MenuItem();
+      this.menuOptions = new System.Windows.Forms.MenuItem();
+      this.menuProperties = new System.Windows.Forms.MenuItem();
+      this.menuFileSeparator3 = new System.Windows.Forms.MenuItem();
+      this.menuLanguages = new System.Windows.Forms.MenuItem();
+      this.menuFileSeparator4 = new System.Windows.Forms.MenuItem();
+      this.menuAbout = new System.Windows.Forms.MenuItem();
+      this.menuFileSeparator5 = new System.Windows.Forms.MenuItem();
+      this.menuExit = new System.Windows.Forms.MenuItem();
+      this.menuEdit = new System.Windows.Forms.MenuItem();
+      this.menuDelete = new System.Windows.Forms.MenuItem();
+      this.menuEditSeparator1 = new System.Windows.Forms.MenuItem();
+      this.menuCopy = new System.Windows.Forms.MenuItem();
+      this.menuCut = new System.Windows.Forms.MenuItem();
+      this.menuPaste = new System.Windows.Forms.MenuItem();
+      this.menuEditSeparator2 = new System.Windows.Forms.MenuItem();
+      this.menuView = new System.Windows.Forms.MenuItem();
+      this.menuDetails = new System.Windows.Forms.MenuItem();
+      this.menuList = new System.Windows.Forms.MenuItem();
+      this.menuLargeIcons = new System.Windows.Forms.MenuItem();
+      this.menuSmallIcons = new System.Windows.Forms.MenuItem();
+      this.menuViewSeparator1 = new System.Windows.Forms.MenuItem();
+      this.menuArrange = new System.Windows.Forms.MenuItem();
+      this.menuByName = new System.Windows.Forms.MenuItem();
+      this.menuBySize = new System.Windows.Forms.MenuItem();
+      this.menuByDate = new System.Windows.Forms.MenuItem();
+      this.menuByType = new System.Windows.Forms.MenuItem();
+      this.menuViewSeparator2 = new System.Windows.Forms.MenuItem();
+      this.menuSearch = new System.Windows.Forms.MenuItem();
       this.imgLstTreeView = new System.Windows.Forms.ImageList();
       this.toolBar1 = new System.Windows.Forms.ToolBar();
       this.backTBB = new System.Windows.Forms.ToolBarButton();
@@ -210,14 +210,14 @@ namespace CymeDex
       this.panNewFolder1 = new System.Windows.Forms.TextBox();
       this.tvExplorer = new System.Windows.Forms.TreeView();
       this.contextMenu1 = new System.Windows.Forms.ContextMenu();
-      this.menuItem37 = new System.Windows.Forms.MenuItem();
-      this.menuItem39 = new System.Windows.Forms.MenuItem();
-      this.menuItem40 = new System.Windows.Forms.MenuItem();
-      this.menuItem42 = new System.Windows.Forms.MenuItem();
-      this.menuItem41 = new System.Windows.Forms.MenuItem();
-      this.menuItem44 = new System.Windows.Forms.MenuItem();
-      this.menuItem38 = new System.Windows.Forms.MenuItem();
-      this.menuItem46 = new System.Windows.Forms.MenuItem();
+      this.contextOpen = new System.Windows.Forms.MenuItem();
+      this.contextCut = new System.Windows.Forms.MenuItem();
+      this.contextCopy = new System.Windows.Forms.MenuItem();
+      this.contextPaste = new System.Windows.Forms.MenuItem();
+      this.contextDelete = new System.Windows.Forms.MenuItem();
+      this.contextRename = new System.Windows.Forms.MenuItem();
+      this.contextNewFolder = new System.Windows.Forms.MenuItem();
+      this.contextProperties = new System.Windows.Forms.MenuItem();
       this.lvFiles = new System.Windows.Forms.ListView();
       this.ascendImage = new System.Windows.Forms.PictureBox();
       this.ascendImageList = new System.Windows.Forms.ImageList();
@@ -229,76 +229,76 @@ namespace CymeDex
       this.tbRen = new System.Windows.Forms.TextBox();
       this.imageList1 = new System.Windows.Forms.ImageList();
 
-      this.mainMenu1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {this.menuItem1, this.menuItem21, this.menuItem2});
+      this.mainMenu1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {this.menuFile, this.menuEdit, this.menuView});
 
-      this.menuItem1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-      this.menuItem9, this.menuItem10, this.menuItem33, this.menuItem4,
-      this.menuItem29, this.menuItem30, this.menuItem34,
-      this.menuItem31, this.menuItem32, this.menuItem5, this.menuItem35, this.menuItem3});
-      this.menuItem1.Text = "File";
-      this.menuItem9.Text = "New Folder";
-      this.menuItem9.Click += new EventHandler(this.menuItem9_Click);
-      this.menuItem10.Text = "-";
-      this.menuItem33.Text = "Refresh";
-      this.menuItem33.Click += new EventHandler(this.menuItem33_Click);
-      this.menuItem4.Text = "-";
-      this.menuItem29.Text = "Options";
-      this.menuItem29.Click += new System.EventHandler(this.menuItem29_Click);
-      this.menuItem30.Text = "Properties";
-      this.menuItem30.Click += new System.EventHandler(this.menuItem30_Click);
-      this.menuItem34.Text = "-";
-      this.menuItem31.Text = "Languages";
-      this.menuItem31.Click += new System.EventHandler(this.menuItem31_Click);
-      this.menuItem32.Text = "-";
-      this.menuItem5.Text = "About cymeDex";
-      this.menuItem5.Click += new System.EventHandler(this.menuItem5_Click);
-      this.menuItem35.Text = "-";
-      this.menuItem3.Text = "Exit";
-      this.menuItem3.Click += new System.EventHandler(this.menuItem3_Click);
+      this.menuFile.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+      this.menuNewFolder, this.menuFileSeparator1, this.menuRefresh, this.menuFileSeparator2,
+      this.menuOptions, this.menuProperties, this.menuFileSeparator3,
+      this.menuLanguages, this.menuFileSeparator4, this.menuAbout, this.menuFileSeparator5, this.menuExit});
+      this.menuFile.Text = "File";
+      this.menuNewFolder.Text = "New Folder";
+      this.menuNewFolder.Click += new EventHandler(this.menuNewFolder_Click);
+      this.menuFileSeparator1.Text = "-";
+      this.menuRefresh.Text = "Refresh";
+      this.menuRefresh.Click += new EventHandler(this.menuRefresh_Click);
+      this.menuFileSeparator2.Text = "-";
+      this.menuOptions.Text = "Options";
+      this.menuOptions.Click += new System.EventHandler(this.menuOptions_Click);
+      this.menuProperties.Text = "Properties";
+      this.menuProperties.Click += new System.EventHandler(this.menuProperties_Click);
+      this.menuFileSeparator3.Text = "-";
+      this.menuLanguages.Text = "Languages";
+      this.menuLanguages.Click += new System.EventHandler(this.menuLanguages_Click);
+      this.menuFileSeparator4.Text = "-";
+      this.menuAbout.Text = "About cymeDex";
+      this.menuAbout.Click += new System.EventHandler(this.menuAbout_Click);
+      this.menuFileSeparator5.Text = "-";
+      this.menuExit.Text = "Exit";
+      this.menuExit.Click += new System.EventHandler(this.menuExit_Click);
 
-      this.menuItem21.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-      this.menuItem22, this.menuItem23, this.menuItem24, this.menuItem25,
-      this.menuItem26, this.menuItem27});
-      this.menuItem21.Text = "Edit";
-      this.menuItem22.Text = "Delete";
-      this.menuItem22.Click += new EventHandler(this.menuItem22_Click);
-      this.menuItem23.Text = "-";
-      this.menuItem24.Text = "Copy";
-      this.menuItem24.Click += new System.EventHandler(this.menuItem24_Click);
-      this.menuItem25.Text = "Cut";
-      this.menuItem25.Click += new System.EventHandler(this.menuItem25_Click);
-      this.menuItem26.Enabled = false;
-      this.menuItem26.Text = "Paste";
-      this.menuItem26.Click += new System.EventHandler(this.menuItem26_Click);
-      this.menuItem27.Text = "-";
+      this.menuEdit.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+      this.menuDelete, this.menuEditSeparator1, this.menuCopy, this.menuCut,
+      this.menuPaste, this.menuEditSeparator2});
+      this.menuEdit.Text = "Edit";
+      this.menuDelete.Text = "Delete";
+      this.menuDelete.Click += new EventHandler(this.menuDelete_Click);
+      this.menuEditSeparator1.Text = "-";
+      this.menuCopy.Text = "Copy";
+      this.menuCopy.Click += new System.EventHandler(this.menuCopy_Click);
+      this.menuCut.Text = "Cut";
+      this.menuCut.Click += new System.EventHandler(this.menuCut_Click);
+      this.menuPaste.Enabled = false;
+      this.menuPaste.Text = "Paste";
+      this.menuPaste.Click += new System.EventHandler(this.menuPaste_Click);
+      this.menuEditSeparator2.Text = "-";
 
-      this.menuItem2.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-      this.menuItem12, this.menuItem14, this.menuItem15, this.menuItem13, this.menuItem16, this.menuItem17
-      , this.menuItem6, this.menuItem7});
-      this.menuItem2.Text = "View";
-      this.menuItem12.Text = "Details";
-      this.menuItem12.Click += new EventHandler(this.menuItem12_Click);
-      this.menuItem14.Text = "List";
-      this.menuItem14.Click += new EventHandler(this.menuItem14_Click);
-      this.menuItem15.Text = "Large Icons";
-      this.menuItem15.Click += new EventHandler(this.menuItem15_Click);
-      this.menuItem13.Text = "Small Icons";
-      this.menuItem13.Click += new EventHandler(this.menuItem13_Click);
-      this.menuItem16.Text = "-";
-      this.menuItem17.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-      this.menuItem19, this.menuItem18, this.menuItem20, this.menuItem36});
-      this.menuItem17.Text = "Arrange Files...";
-      this.menuItem19.Text = "by Name";
-      this.menuItem19.Click += new EventHandler(this.menuItem19_Click);
-      this.menuItem18.Text = "by Size";
-      this.menuItem18.Click += new EventHandler(this.menuItem18_Click);
-      this.menuItem20.Text = "by Date";
-      this.menuItem20.Click += new EventHandler(this.menuItem20_Click);
-      this.menuItem36.Text = "by Type";
-      this.menuItem36.Click += new EventHandler(this.menuItem36_Click);
-      this.menuItem6.Text = "-";
-      this.menuItem7.Text = "Search...";
-      this.menuItem7.Click += new EventHandler(this.menuItem7_Click);
+      this.menuView.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+      this.menuDetails, this.menuList, this.menuLargeIcons, this.menuSmallIcons, this.menuViewSeparator1, this.menuArrange
+      , this.menuViewSeparator2, this.menuSearch});
+      this.menuView.Text = "View";
+      this.menuDetails.Text = "Details";
+      this.menuDetails.Click += new EventHandler(this.menuDetails_Click);
+      this.menuList.Text = "List";
+      this.menuList.Click += new EventHandler(this.menuList_Click);
+      this.menuLargeIcons.Text = "Large Icons";
+      this.menuLargeIcons.Click += new EventHandler(this.menuLargeIcons_Click);
+      this.menuSmallIcons.Text = "Small Icons";
+      this.menuSmallIcons.Click += new EventHandler(this.menuSmallIcons_Click);
+      this.menuViewSeparator1.Text = "-";
+      this.menuArrange.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+      this.menuByName, this.menuBySize, this.menuByDate, this.menuByType});
+      this.menuArrange.Text = "Arrange Files...";
+      this.menuByName.Text = "by Name";
+      this.menuByName.Click += new EventHandler(this.menuByName_Click);
+      this.menuBySize.Text = "by Size";
+      this.menuBySize.Click += new EventHandler(this.menuBySize_Click);
+      this.menuByDate.Text = "by Date";
+      this.menuByDate.Click += new EventHandler(this.menuByDate_Click);
+      this.menuByType.Text = "by Type";
+      this.menuByType.Click += new EventHandler(this.menuByType_Click);
+      this.menuViewSeparator2.Text = "-";
+      this.menuSearch.Text = "Search...";
+      this.menuSearch.Click += new EventHandler(this.menuSearch_Click);
 
       this.imgLstTreeView.Images.Add((System.Drawing.Image)(resources.GetObject("resource")));
       this.imgLstTreeView.Images.Add((System.Drawing.Image)(resources.GetObject("resource1")));
@@ -378,25 +378,25 @@ namespace CymeDex
       this.tvExplorer.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.tvExplorer_AfterSelect);
 
       this.contextMenu1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-      this.menuItem37, this.menuItem39, this.menuItem40, this.menuItem42
-      , this.menuItem41, this.menuItem44, this.menuItem38, this.menuItem46});
-      this.menuItem37.Text = "Open";
-      this.menuItem37.Click += new EventHandler(this.menuItem37_Click_1);
-      this.menuItem39.Text = "Cut";
-      this.menuItem39.Click += new EventHandler(this.menuItem39_Click);
-      this.menuItem40.Text = "Copy";
-      this.menuItem40.Click += new EventHandler(this.menuItem40_Click);
-      this.menuItem42.Enabled = false;
-      this.menuItem42.Text = "Paste";
-      this.menuItem42.Click += new EventHandler(this.menuItem42_Click);
-      this.menuItem41.Text = "Delete";
-      this.menuItem41.Click += new EventHandler(this.menuItem41_Click);
-      this.menuItem44.Text = "Rename";
-      this.menuItem44.Click += new EventHandler(this.menuItem44_Click);
-      this.menuItem38.Text = "New Folder";
-      this.menuItem38.Click += new EventHandler(this.menuItem38_Click);
-      this.menuItem46.Text = "Properties";
-      this.menuItem46.Click += new EventHandler(this.menuItem46_Click);
+      this.contextOpen, this.contextCut, this.contextCopy, this.contextPaste
+      , this.contextDelete, this.contextRename, this.contextNewFolder, this.contextProperties});
+      this.contextOpen.Text = "Open";
+      this.contextOpen.Click += new EventHandler(this.contextOpen_Click);
+      this.contextCut.Text = "Cut";
+      this.contextCut.Click += new EventHandler(this.contextCut_Click);
+      this.contextCopy.Text = "Copy";
+      this.contextCopy.Click += new EventHandler(this.contextCopy_Click);
+      this.contextPaste.Enabled = false;
+      this.contextPaste.Text = "Paste";
+      this.contextPaste.Click += new EventHandler(this.contextPaste_Click);
+      this.contextDelete.Text = "Delete";
+      this.contextDelete.Click += new EventHandler(this.contextDelete_Click);
+      this.contextRename.Text = "Rename";
+      this.contextRename.Click += new EventHandler(this.contextRename_Click);
+      this.contextNewFolder.Text = "New Folder";
+      this.contextNewFolder.Click += new EventHandler(this.contextNewFolder_Click);
+      this.contextProperties.Text = "Properties";
+      this.contextProperties.Click += new EventHandler(this.contextProperties_Click);
 
       this.lvFiles.ContextMenu = this.contextMenu1;
       this.lvFiles.LargeImageList = this.ilSmallIcons;
@@ -659,12 +659,12 @@ namespace CymeDex
       return false;
     }
 
-    private void menuItem3_Click(object sender, System.EventArgs e)
+    private void menuExit_Click(object sender, System.EventArgs e)
     {
       this.Close();
     }
 
-    private void menuItem5_Click(object sender, System.EventArgs e)
+    private void menuAbout_Click(object sender, System.EventArgs e)
     {
       //About cymeDex
       reg_test.register r = new reg_test.register("cymeDex", "EX1");  // register application and open dialog form
@@ -673,25 +673,25 @@ namespace CymeDex
 
     }
 
-    private void menuItem22_Click(object sender, System.EventArgs e)
+    private void menuDelete_Click(object sender, System.EventArgs e)
     {
       //Delete
       DeleteFileOrFolder();
     }
 
-    private void menuItem30_Click(object sender, System.EventArgs e)
+    private void menuProperties_Click(object sender, System.EventArgs e)
     {
       //Properties
       showProperties();
     }
 
-    private void menuItem33_Click(object sender, System.EventArgs e)
+    private void menuRefresh_Click(object sender, System.EventArgs e)
     {
       //Refresh
       RefreshItems(tvExplorer.SelectedNode);
     }
 
-    private void menuItem7_Click(object sender, System.EventArgs e)
+    private void menuSearch_Click(object sender, System.EventArgs e)
     {
       //Search...
       FindFrm findFrm = new FindFrm();
@@ -699,7 +699,7 @@ namespace CymeDex
       findFrm.Dispose();
     }
 
-    private void menuItem31_Click(object sender, System.EventArgs e)
+    private void menuLanguages_Click(object sender, System.EventArgs e)
     {
       string callerDir = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Languages\\";
       callerDir = callerDir.Replace("\\\\", "\\");
@@ -713,48 +713,48 @@ namespace CymeDex
     #endregion
 
     #region Menu
-    private void menuItem9_Click(object sender, System.EventArgs e)
+    private void menuNewFolder_Click(object sender, System.EventArgs e)
     {
       //New Folder
       newFolder();
     }
 
-    private void menuItem19_Click(object sender, System.EventArgs e)
+    private void menuByName_Click(object sender, System.EventArgs e)
     {
       //by Name
       sortByName();
     }
 
-    private void menuItem18_Click(object sender, System.EventArgs e)
+    private void menuBySize_Click(object sender, System.EventArgs e)
     {
       //by Size
       sortBySize();
     }
 
-    private void menuItem36_Click(object sender, System.EventArgs e)
+    private void menuByType_Click(object sender, System.EventArgs e)
     {
       sortByType();
     }
 
-    private void menuItem20_Click(object sender, EventArgs e)
+    private void menuByDate_Click(object sender, EventArgs e)
     {
       //by Date
       sortByDate();
     }
 
-    private void menuItem14_Click(object sender, EventArgs e)
+    private void menuList_Click(object sender, EventArgs e)
     {
       //View->List
       lvFiles.View = View.List;
     }
 
-    private void menuItem12_Click(object sender, EventArgs e)
+    private void menuDetails_Click(object sender, EventArgs e)
     {
       //View->Details
       lvFiles.View = View.Details;
     }
 
-    private void menuItem15_Click(object sender, EventArgs e)
+    private void menuLargeIcons_Click(object sender, EventArgs e)
     {
       //View->Large Icons
       lvFiles.View = View.LargeIcon;
@@ -764,7 +764,7 @@ namespace CymeDex
       lvFiles.Invalidate();
     }
 
-    private void menuItem13_Click(object sender, EventArgs e)
+    private void menuSmallIcons_Click(object sender, EventArgs e)
     {
       //View->Small Icons
       lvFiles.View = View.SmallIcon;
@@ -774,7 +774,7 @@ namespace CymeDex
     {
     }
 
-    private void menuItem29_Click(object sender, EventArgs e)
+    private void menuOptions_Click(object sender, EventArgs e)
     {
       //Options
       TreeNode tn = this.tvExplorer.SelectedNode;
@@ -785,30 +785,30 @@ namespace CymeDex
       RefreshItems(tn);
     }
 
-    private void menuItem24_Click(object sender, System.EventArgs e)
+    private void menuCopy_Click(object sender, System.EventArgs e)
     {
       //Copy
       CopyFile();
     }
 
-    private void menuItem25_Click(object sender, System.EventArgs e)
+    private void menuCut_Click(object sender, System.EventArgs e)
     {
       //Cut
       CutFileOrFolder();
     }
 
-    private void menuItem26_Click(object sender, System.EventArgs e)
+    private void menuPaste_Click(object sender, System.EventArgs e)
     {
       //Paste
       PasteFileOrFolder();
     }
 
-    private void menuItem38_Click(object sender, System.EventArgs e)
+    private void contextNewFolder_Click(object sender, System.EventArgs e)
     {
       newFolder();
     }
 
-    private void menuItem39_Click(object sender, System.EventArgs e)
+    private void contextCut_Click(object sender, System.EventArgs e)
     {
       //Cut
       try
@@ -821,7 +821,7 @@ namespace CymeDex
       }
     }
 
-    private void menuItem42_Click(object sender, System.EventArgs e)
+    private void contextPaste_Click(object sender, System.EventArgs e)
     {
       //Paste
       try
@@ -854,7 +854,7 @@ namespace CymeDex
       }
     }
 
-    private void menuItem40_Click(object sender, System.EventArgs e)
+    private void contextCopy_Click(object sender, System.EventArgs e)
     {
       //Context Menu->Copy
       try
@@ -867,7 +867,7 @@ namespace CymeDex
       }
     }
 
-    private void menuItem41_Click(object sender, System.EventArgs e)
+    private void contextDelete_Click(object sender, System.EventArgs e)
     {
       //Context Menu->Delete
       try
@@ -880,7 +880,7 @@ namespace CymeDex
       }
     }
 
-    private void menuItem46_Click(object sender, System.EventArgs e)
+    private void contextProperties_Click(object sender, System.EventArgs e)
     {
       //Context Menu->Properties...
       try
@@ -893,7 +893,7 @@ namespace CymeDex
       }
     }
 
-    private void menuItem37_Click_1(object sender, System.EventArgs e)
+    private void contextOpen_Click(object sender, System.EventArgs e)
     {
       //Context Menu->Open
       try
@@ -909,7 +909,7 @@ namespace CymeDex
       }
     }
 
-    private void menuItem44_Click(object sender, System.EventArgs e)
+    private void contextRename_Click(object sender, System.EventArgs e)
     {
       //Context Menu->Rename
       try
@@ -1413,8 +1413,8 @@ namespace CymeDex
         // A new source is a plain copy until Cut marks it.
         pathToFileOrFolderToCopy = PathToFile;
         CutFlag = false;
-        menuItem42.Enabled = true;
-        menuItem26.Enabled = true;
+        contextPaste.Enabled = true;
+        menuPaste.Enabled = true;
       }
       catch (System.Exception exp)
       {
@@ -1465,8 +1465,8 @@ namespace CymeDex
                   // copy stays and strMess7 reports that the source remains. After a plain copy,
                   // Paste stays enabled so the same source can be pasted again.
                   File.Delete(pathToFileOrFolderToCopy);
-                  menuItem42.Enabled = false;
-                  menuItem26.Enabled = false;
+                  contextPaste.Enabled = false;
+                  menuPaste.Enabled = false;
                 }
                 catch
                 {
@@ -1484,8 +1484,8 @@ namespace CymeDex
             try
             {
               File.Delete(pathToFileOrFolderToCopy);
-              menuItem42.Enabled = false;
-              menuItem26.Enabled = false;
+              contextPaste.Enabled = false;
+              menuPaste.Enabled = false;
             }
             catch
             {
@@ -1525,8 +1525,8 @@ namespace CymeDex
                 try
                 {
                   Directory.Delete(pathToFileOrFolderToCopy, true);
-                  menuItem42.Enabled = false;
-                  menuItem26.Enabled = false;
+                  contextPaste.Enabled = false;
+                  menuPaste.Enabled = false;
                 }
                 catch
                 {
@@ -1546,8 +1546,8 @@ namespace CymeDex
             try
             {
               Directory.Delete(pathToFileOrFolderToCopy, true);
-              menuItem42.Enabled = false;
-              menuItem26.Enabled = false;
+              contextPaste.Enabled = false;
+              menuPaste.Enabled = false;
             }
             catch
             {
@@ -1898,7 +1898,8 @@ namespace CymeDex
     }
 
     /// <summary>
-    /// Each string is looked up as "MainFrm-" plus the field or control name.
+    /// Each string is looked up as "MainFrm-" plus the field or control name; the menu items keep
+    /// the keys that the language tables give them (menuItem1 for the File menu, and so on).
     /// </summary>
     private void ChangeLanguages()
     {
@@ -1933,40 +1934,40 @@ namespace CymeDex
       this.Text = l.GetFromStringTable(left + "Text");
       this.label1.Text = l.GetFromStringTable(left + "label1");
       this.butRenCancel.Text = l.GetFromStringTable(left + "butRenCancel");
-      this.menuItem38.Text = l.GetFromStringTable(left + "menuItem38");
-      this.menuItem46.Text = l.GetFromStringTable(left + "menuItem46");
-      this.menuItem44.Text = l.GetFromStringTable(left + "menuItem44");
-      this.menuItem41.Text = l.GetFromStringTable(left + "menuItem41");
-      this.menuItem42.Text = l.GetFromStringTable(left + "menuItem42");
-      this.menuItem40.Text = l.GetFromStringTable(left + "menuItem40");
-      this.menuItem39.Text = l.GetFromStringTable(left + "menuItem39");
-      this.menuItem37.Text = l.GetFromStringTable(left + "menuItem37");
+      this.contextNewFolder.Text = l.GetFromStringTable(left + "menuItem38");
+      this.contextProperties.Text = l.GetFromStringTable(left + "menuItem46");
+      this.contextRename.Text = l.GetFromStringTable(left + "menuItem44");
+      this.contextDelete.Text = l.GetFromStringTable(left + "menuItem41");
+      this.contextPaste.Text = l.GetFromStringTable(left + "menuItem42");
+      this.contextCopy.Text = l.GetFromStringTable(left + "menuItem40");
+      this.contextCut.Text = l.GetFromStringTable(left + "menuItem39");
+      this.contextOpen.Text = l.GetFromStringTable(left + "menuItem37");
       this.labDirName.Text = l.GetFromStringTable(left + "labDirName");
       this.butDirCancel.Text = l.GetFromStringTable(left + "butDirCancel");
-      this.menuItem36.Text = l.GetFromStringTable(left + "menuItem36");
-      this.menuItem20.Text = l.GetFromStringTable(left + "menuItem20");
-      this.menuItem18.Text = l.GetFromStringTable(left + "menuItem18");
-      this.menuItem19.Text = l.GetFromStringTable(left + "menuItem19");
-      this.menuItem17.Text = l.GetFromStringTable(left + "menuItem17");
-      this.menuItem13.Text = l.GetFromStringTable(left + "menuItem13");
-      this.menuItem15.Text = l.GetFromStringTable(left + "menuItem15");
-      this.menuItem1.Text = l.GetFromStringTable(left + "menuItem1");
-      this.menuItem9.Text = l.GetFromStringTable(left + "menuItem9");
-      this.menuItem33.Text = l.GetFromStringTable(left + "menuItem33");
-      this.menuItem29.Text = l.GetFromStringTable(left + "menuItem29");
-      this.menuItem30.Text = l.GetFromStringTable(left + "menuItem30");
-      this.menuItem31.Text = l.GetFromStringTable(left + "menuItem31");
-      this.menuItem5.Text = l.GetFromStringTable(left + "menuItem5");
-      this.menuItem3.Text = l.GetFromStringTable(left + "menuItem3");
-      this.menuItem21.Text = l.GetFromStringTable(left + "menuItem21");
-      this.menuItem22.Text = l.GetFromStringTable(left + "menuItem22");
-      this.menuItem24.Text = l.GetFromStringTable(left + "menuItem24");
-      this.menuItem25.Text = l.GetFromStringTable(left + "menuItem25");
-      this.menuItem26.Text = l.GetFromStringTable(left + "menuItem26");
-      this.menuItem2.Text = l.GetFromStringTable(left + "menuItem2");
-      this.menuItem12.Text = l.GetFromStringTable(left + "menuItem12");
-      this.menuItem14.Text = l.GetFromStringTable(left + "menuItem14");
-      this.menuItem7.Text = l.GetFromStringTable(left + "menuItem7");
+      this.menuByType.Text = l.GetFromStringTable(left + "menuItem36");
+      this.menuByDate.Text = l.GetFromStringTable(left + "menuItem20");
+      this.menuBySize.Text = l.GetFromStringTable(left + "menuItem18");
+      this.menuByName.Text = l.GetFromStringTable(left + "menuItem19");
+      this.menuArrange.Text = l.GetFromStringTable(left + "menuItem17");
+      this.menuSmallIcons.Text = l.GetFromStringTable(left + "menuItem13");
+      this.menuLargeIcons.Text = l.GetFromStringTable(left + "menuItem15");
+      this.menuFile.Text = l.GetFromStringTable(left + "menuItem1");
+      this.menuNewFolder.Text = l.GetFromStringTable(left + "menuItem9");
+      this.menuRefresh.Text = l.GetFromStringTable(left + "menuItem33");
+      this.menuOptions.Text = l.GetFromStringTable(left + "menuItem29");
+      this.menuProperties.Text = l.GetFromStringTable(left + "menuItem30");
+      this.menuLanguages.Text = l.GetFromStringTable(left + "menuItem31");
+      this.menuAbout.Text = l.GetFromStringTable(left + "menuItem5");
+      this.menuExit.Text = l.GetFromStringTable(left + "menuItem3");
+      this.menuEdit.Text = l.GetFromStringTable(left + "menuItem21");
+      this.menuDelete.Text = l.GetFromStringTable(left + "menuItem22");
+      this.menuCopy.Text = l.GetFromStringTable(left + "menuItem24");
+      this.menuCut.Text = l.GetFromStringTable(left + "menuItem25");
+      this.menuPaste.Text = l.GetFromStringTable(left + "menuItem26");
+      this.menuView.Text = l.GetFromStringTable(left + "menuItem2");
+      this.menuDetails.Text = l.GetFromStringTable(left + "menuItem12");
+      this.menuList.Text = l.GetFromStringTable(left + "menuItem14");
+      this.menuSearch.Text = l.GetFromStringTable(left + "menuItem7");
 
     }
     #endregion

@@ -35,9 +35,9 @@ namespace Explorer.Tests
             {
                 Ui.Open(form, dir);
                 Ui.Focus(form, "a.txt");
-                Ui.Click(form, "menuItem30");
+                Ui.Click(form, "menuProperties");
                 Ui.Tree(form).Focus();
-                Ui.Click(form, "menuItem46");
+                Ui.Click(form, "contextProperties");
             }
             System.Func<string, string> cut = location => location.Length < 30 ? location : location.Substring(0, 29) + "~";
             Assert.Equal(new[] { "a.txt|.txt|" + cut(dir) + "|2 KB|Type:|Size:",
@@ -74,7 +74,7 @@ namespace Explorer.Tests
             }))
             using (MainFrm form = Ui.Start())
             {
-                Ui.Click(form, "menuItem7");
+                Ui.Click(form, "menuSearch");
                 Assert.Equal("Report.TXT@" + dir + "@10 bytes reports@" + dir + "@Folder old-report.doc@" + Path.Combine(dir, "reports") + "@22 bytes", found);
                 Assert.Equal("SmallIcon LargeIcon Details", views);
                 Assert.Equal("0 0", cleared);
@@ -120,12 +120,12 @@ namespace Explorer.Tests
                     using (MainFrm form = Ui.Start())
                     {
                         Assert.Equal("Name", Ui.List(form).Columns[0].Text);
-                        Ui.Click(form, "menuItem31");
+                        Ui.Click(form, "menuLanguages");
                         Assert.Equal("English Test", listed);
                         Assert.Equal(true + shipped, unchosen);
                         Assert.Contains("lngTest", File.ReadAllText(languageXml));
                         Assert.Equal("Nom", Ui.List(form).Columns[0].Text);
-                        Assert.Equal("Fichier", Ui.Get<MenuItem>(form, "menuItem1").Text);
+                        Assert.Equal("Fichier", Ui.Get<MenuItem>(form, "menuFile").Text);
                         Assert.Equal("Explorateur", form.Text);
                     }
                     using (MainFrm form = Ui.Start())

@@ -43,7 +43,7 @@ namespace Explorer.Tests
             using (MainFrm form = Ui.Start())
             {
                 Ui.Open(form, dir);
-                Ui.Click(form, "menuItem9");
+                Ui.Click(form, "menuNewFolder");
                 foreach (string name in new[] { "   ", "a*b", "a\"b", "old" })
                 {
                     Ui.Control(form, "txtDir").Text = name;
@@ -68,9 +68,9 @@ namespace Explorer.Tests
             {
                 Ui.Open(form, dir);
                 Ui.Focus(form, "keep.txt");
-                Ui.Click(form, "menuItem22");
+                Ui.Click(form, "menuDelete");
                 Ui.Focus(form, "gone.txt", true);
-                Ui.Click(form, "menuItem41");
+                Ui.Click(form, "contextDelete");
                 Assert.Equal(new[] { "keep.txt" }, Directory.GetFiles(dir).Select(Path.GetFileName));
                 Assert.DoesNotContain("gone.txt", Ui.Names(form));
                 Ui.Open(form, Path.Combine(dir, ".sub"));
@@ -92,34 +92,34 @@ namespace Explorer.Tests
             {
                 Ui.Open(form, from);
                 Ui.Focus(form, "copied.txt");
-                Ui.Click(form, "menuItem24");
+                Ui.Click(form, "menuCopy");
                 Ui.Open(form, to);
-                Ui.Click(form, "menuItem26");
+                Ui.Click(form, "menuPaste");
                 Ui.Open(form, from);
                 Ui.Focus(form, "moved.txt");
-                Ui.Click(form, "menuItem39");
+                Ui.Click(form, "contextCut");
                 Ui.Open(form, to);
-                Ui.Click(form, "menuItem42");
+                Ui.Click(form, "contextPaste");
                 Ui.Open(form, Path.Combine(from, ".tree"));
-                Ui.Click(form, "menuItem40");
+                Ui.Click(form, "contextCopy");
                 Ui.Open(form, to);
-                Ui.Click(form, "menuItem26");
+                Ui.Click(form, "menuPaste");
                 // A later plain Copy, or a Rename that is cancelled, leaves the cut item alone.
                 Ui.Open(form, from);
                 Ui.Focus(form, "cut.txt");
-                Ui.Click(form, "menuItem25");
+                Ui.Click(form, "menuCut");
                 Ui.Focus(form, "kept.txt");
-                Ui.Click(form, "menuItem24");
+                Ui.Click(form, "menuCopy");
                 Ui.Open(form, to);
-                Ui.Click(form, "menuItem26");
+                Ui.Click(form, "menuPaste");
                 Ui.Open(form, from);
                 Ui.Focus(form, "cut.txt");
-                Ui.Click(form, "menuItem25");
+                Ui.Click(form, "menuCut");
                 Ui.Focus(form, "kept.txt");
-                Ui.Click(form, "menuItem44");
+                Ui.Click(form, "contextRename");
                 Press(form, "butRenCancel");
                 Ui.Open(form, to);
-                Ui.Click(form, "menuItem26");
+                Ui.Click(form, "menuPaste");
                 Assert.Equal(new[] { ".tree", "copied.txt", "kept.txt" }, Directory.GetFileSystemEntries(from).Select(Path.GetFileName).OrderBy(n => n, System.StringComparer.Ordinal));
                 Assert.Equal(new[] { ".tree", "copied.txt", "cut.txt", "kept.txt", "moved.txt" }, Directory.GetFileSystemEntries(to).Select(Path.GetFileName).OrderBy(n => n, System.StringComparer.Ordinal));
                 Assert.Equal(".tree/leaf.txt", File.ReadAllText(Path.Combine(to, ".tree", "leaf.txt")));
@@ -138,15 +138,15 @@ namespace Explorer.Tests
             {
                 Ui.Open(form, from);
                 Ui.Focus(form, "same.txt");
-                Ui.Click(form, "menuItem24");
+                Ui.Click(form, "menuCopy");
                 Ui.Open(form, to);
-                Ui.Click(form, "menuItem26");
+                Ui.Click(form, "menuPaste");
                 Assert.Equal("same.txt", File.ReadAllText(Path.Combine(to, "same.txt")));
                 Ui.Open(form, Path.Combine(from, "tree"));
-                Ui.Click(form, "menuItem24");
-                Ui.Click(form, "menuItem26");
+                Ui.Click(form, "menuCopy");
+                Ui.Click(form, "menuPaste");
                 Ui.Open(form, Path.Combine(from, "tree", "sub"));
-                Ui.Click(form, "menuItem26");
+                Ui.Click(form, "menuPaste");
                 Assert.Equal(new[] { "sub" }, Directory.GetFileSystemEntries(Path.Combine(from, "tree")).Select(Path.GetFileName));
                 Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(from, "tree", "sub")));
                 string refused = "Directory can not be Copied. Make sure directory is not write-protected or in use.";
@@ -165,7 +165,7 @@ namespace Explorer.Tests
                 foreach (string name in new[] { "old.txt", "a:b", "new.txt" })
                 {
                     Ui.Focus(form, File.Exists(Path.Combine(dir, "old.txt")) ? "old.txt" : "new.txt");
-                    Ui.Click(form, "menuItem44");
+                    Ui.Click(form, "contextRename");
                     Assert.True(Ui.Control(form, "panRename").Visible);
                     Ui.Control(form, "tbRename").Text = name;
                     Press(form, "butRenOK");
@@ -173,7 +173,7 @@ namespace Explorer.Tests
                     Ui.Open(form, dir);
                 }
                 Ui.Open(form, Path.Combine(dir, ".folder"));
-                Ui.Click(form, "menuItem44");
+                Ui.Click(form, "contextRename");
                 Ui.Control(form, "tbRename").Text = "renamed";
                 Press(form, "butRenOK");
                 Assert.Equal(new[] { "new.txt", "renamed" }, Directory.GetFileSystemEntries(dir).Select(Path.GetFileName).OrderBy(n => n));

@@ -100,14 +100,14 @@ namespace Explorer.Tests
             using (MainFrm form = Ui.Start())
             {
                 ListView list = Ui.List(form);
-                Ui.Click(form, "menuItem15");
+                Ui.Click(form, "menuLargeIcons");
                 Assert.Equal(View.LargeIcon, list.View);
                 Assert.Same(Ui.Get<ImageList>(form, "ilLargeIcons"), list.LargeImageList);
-                Ui.Click(form, "menuItem13");
+                Ui.Click(form, "menuSmallIcons");
                 Assert.Equal(View.SmallIcon, list.View);
-                Ui.Click(form, "menuItem14");
+                Ui.Click(form, "menuList");
                 Assert.Equal(View.List, list.View);
-                Ui.Click(form, "menuItem12");
+                Ui.Click(form, "menuDetails");
                 Assert.Equal(View.Details, list.View);
             }
         }
@@ -127,21 +127,21 @@ namespace Explorer.Tests
             using (MainFrm form = Ui.Start())
             {
                 Ui.Open(form, dir);
-                Ui.Click(form, "menuItem19");
+                Ui.Click(form, "menuByName");
                 Assert.Equal("a b x.zip y.txt z.bmp", Column(form, 0));
                 Ui.Raise(Ui.List(form), "OnColumnClick", new ColumnClickEventArgs(0));
                 Assert.Equal("b a z.bmp y.txt x.zip", Column(form, 0));
-                Ui.Click(form, "menuItem18");
+                Ui.Click(form, "menuBySize");
                 Assert.Equal("b a z.bmp x.zip y.txt", Column(form, 0));
                 Ui.Raise(Ui.List(form), "OnColumnClick", new ColumnClickEventArgs(1));
                 Assert.Equal("b a y.txt x.zip z.bmp", Column(form, 0));
-                Ui.Click(form, "menuItem20");
+                Ui.Click(form, "menuByDate");
                 Assert.Equal("b a y.txt x.zip z.bmp", Column(form, 0));
-                Ui.Click(form, "menuItem20");
+                Ui.Click(form, "menuByDate");
                 Assert.Equal("b a z.bmp x.zip y.txt", Column(form, 0));
                 Func<int, string> date = day => new DateTime(2020, 1, day).ToShortDateString() + " " + new DateTime(2020, 1, day).ToShortTimeString();
                 Assert.Equal("  " + date(3) + " " + date(2) + " " + date(1), Column(form, 2));
-                Ui.Click(form, "menuItem36");
+                Ui.Click(form, "menuByType");
                 Assert.Equal("b a z.bmp y.txt x.zip", Column(form, 0));
                 Ui.Raise(Ui.List(form), "OnColumnClick", new ColumnClickEventArgs(3));
                 Assert.Equal("b a x.zip y.txt z.bmp", Column(form, 0));
@@ -157,7 +157,7 @@ namespace Explorer.Tests
             {
                 Ui.Open(form, dir);
                 Directory.CreateDirectory(Path.Combine(Ui.Store, "late"));
-                Ui.Click(form, "menuItem33");
+                Ui.Click(form, "menuRefresh");
                 Ui.WaitListing(form);
                 Assert.Equal(Path.GetFileName(Ui.Store), Ui.Tree(form).SelectedNode.Text);
                 Assert.Contains("late", Ui.Names(form));
@@ -180,7 +180,7 @@ namespace Explorer.Tests
                 Assert.Equal(treeHeight + 20, tree.Height);
                 Assert.Equal(listTop + 20, list.Top);
                 Assert.Equal(listBottom, list.Bottom);
-                Ui.Click(form, "menuItem3");
+                Ui.Click(form, "menuExit");
                 Assert.True(form.IsDisposed);
             }
         }

@@ -38,7 +38,7 @@ namespace Explorer.Tests
             {
                 using (MainFrm form = Ui.Start())
                 {
-                    Ui.Click(form, "menuItem29");
+                    Ui.Click(form, "menuOptions");
                     Ui.WaitListing(form);
                 }
                 Globals.viewHidden = Globals.viewOnly = Globals.viewOnlySelection = false;

@@ -101,7 +101,7 @@ namespace Explorer.Tests
             }))
             using (MainFrm form = Ui.Start())
             {
-                Ui.Click(form, "menuItem5");
+                Ui.Click(form, "menuAbout");
                 Assert.True(emptied);
                 Assert.Equal(3, dialogs.Messages.Count);
                 Assert.Equal("The entered key is not valid.", dialogs.Messages[0]);
