@@ -85,7 +85,7 @@ namespace CymeDex
     private System.Windows.Forms.Label labDirName;
     private System.Windows.Forms.TextBox txtDir;
     private System.Windows.Forms.Button butCreateDir;
-    private System.Windows.Forms.TextBox panNewFolder1;
+    private System.Windows.Forms.TextBox tbNewFolderBack;
     private string strMess3 = "There is already a directory with the same name.";
     private System.Windows.Forms.MenuItem menuByType;
     private string strMess4 = "You cannot Cut/Delete/Rename System folders";
@@ -105,10 +105,10 @@ namespace CymeDex
     private string pathToFileOrFolderToRename;
     private System.Windows.Forms.Panel panRename;
     private System.Windows.Forms.Button butRenCancel;
-    private System.Windows.Forms.Label label1;
+    private System.Windows.Forms.Label labNewName;
     private System.Windows.Forms.TextBox tbRename;
     private System.Windows.Forms.Button butRenOK;
-    private System.Windows.Forms.TextBox tbRen;
+    private System.Windows.Forms.TextBox tbRenameBack;
     private string strMess13 = "A file name cannot contain any of the following characters: \\/:?\"<>|";
     private string strMess14 = "File can not be renamed. Make sure file is not write-protected or in use.";
     private string strMess15 = "Directory can not be renamed. Make sure directory is not write-protected or in use.";
@@ -207,7 +207,7 @@ namespace CymeDex
       this.labDirName = new System.Windows.Forms.Label();
       this.txtDir = new System.Windows.Forms.TextBox();
       this.butCreateDir = new System.Windows.Forms.Button();
-      this.panNewFolder1 = new System.Windows.Forms.TextBox();
+      this.tbNewFolderBack = new System.Windows.Forms.TextBox();
       this.tvExplorer = new System.Windows.Forms.TreeView();
       this.contextMenu1 = new System.Windows.Forms.ContextMenu();
       this.contextOpen = new System.Windows.Forms.MenuItem();
@@ -223,10 +223,10 @@ namespace CymeDex
       this.ascendImageList = new System.Windows.Forms.ImageList();
       this.panRename = new System.Windows.Forms.Panel();
       this.butRenCancel = new System.Windows.Forms.Button();
-      this.label1 = new System.Windows.Forms.Label();
+      this.labNewName = new System.Windows.Forms.Label();
       this.tbRename = new System.Windows.Forms.TextBox();
       this.butRenOK = new System.Windows.Forms.Button();
-      this.tbRen = new System.Windows.Forms.TextBox();
+      this.tbRenameBack = new System.Windows.Forms.TextBox();
       this.imageList1 = new System.Windows.Forms.ImageList();
 
       this.mainMenu1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {this.menuFile, this.menuEdit, this.menuView});
@@ -339,7 +339,7 @@ namespace CymeDex
       this.panNewFolder.Controls.Add(this.labDirName);
       this.panNewFolder.Controls.Add(this.txtDir);
       this.panNewFolder.Controls.Add(this.butCreateDir);
-      this.panNewFolder.Controls.Add(this.panNewFolder1);
+      this.panNewFolder.Controls.Add(this.tbNewFolderBack);
       this.panNewFolder.Location = new System.Drawing.Point(40, 56);
       this.panNewFolder.Size = new System.Drawing.Size(168, 144);
       this.panNewFolder.Visible = false;
@@ -362,13 +362,13 @@ namespace CymeDex
       this.butCreateDir.Text = "OK";
       this.butCreateDir.Click += new System.EventHandler(this.butCreateDir_Click);
 
-      this.panNewFolder1.BackColor = System.Drawing.SystemColors.ScrollBar;
-      this.panNewFolder1.Enabled = false;
-      this.panNewFolder1.Location = new System.Drawing.Point(4, 4);
-      this.panNewFolder1.Multiline = true;
-      this.panNewFolder1.ReadOnly = true;
-      this.panNewFolder1.Size = new System.Drawing.Size(160, 136);
-      this.panNewFolder1.Text = "";
+      this.tbNewFolderBack.BackColor = System.Drawing.SystemColors.ScrollBar;
+      this.tbNewFolderBack.Enabled = false;
+      this.tbNewFolderBack.Location = new System.Drawing.Point(4, 4);
+      this.tbNewFolderBack.Multiline = true;
+      this.tbNewFolderBack.ReadOnly = true;
+      this.tbNewFolderBack.Size = new System.Drawing.Size(160, 136);
+      this.tbNewFolderBack.Text = "";
 
       this.tvExplorer.ContextMenu = this.contextMenu1;
       this.tvExplorer.ImageList = this.imgLstTreeView;
@@ -416,10 +416,10 @@ namespace CymeDex
 
       this.panRename.BackColor = System.Drawing.Color.Gainsboro;
       this.panRename.Controls.Add(this.butRenCancel);
-      this.panRename.Controls.Add(this.label1);
+      this.panRename.Controls.Add(this.labNewName);
       this.panRename.Controls.Add(this.tbRename);
       this.panRename.Controls.Add(this.butRenOK);
-      this.panRename.Controls.Add(this.tbRen);
+      this.panRename.Controls.Add(this.tbRenameBack);
       this.panRename.Location = new System.Drawing.Point(40, 56);
       this.panRename.Size = new System.Drawing.Size(166, 144);
       this.panRename.Visible = false;
@@ -429,9 +429,9 @@ namespace CymeDex
       this.butRenCancel.Text = "Cancel";
       this.butRenCancel.Click += new System.EventHandler(this.butRenCancel_Click);
 
-      this.label1.Location = new System.Drawing.Point(27, 28);
-      this.label1.Size = new System.Drawing.Size(118, 18);
-      this.label1.Text = "New Name:";
+      this.labNewName.Location = new System.Drawing.Point(27, 28);
+      this.labNewName.Size = new System.Drawing.Size(118, 18);
+      this.labNewName.Text = "New Name:";
 
       this.tbRename.Location = new System.Drawing.Point(27, 52);
       this.tbRename.Size = new System.Drawing.Size(120, 22);
@@ -442,13 +442,13 @@ namespace CymeDex
       this.butRenOK.Text = "OK";
       this.butRenOK.Click += new System.EventHandler(this.butRenOK_Click);
 
-      this.tbRen.BackColor = System.Drawing.SystemColors.ScrollBar;
-      this.tbRen.Enabled = false;
-      this.tbRen.Location = new System.Drawing.Point(4, 4);
-      this.tbRen.Multiline = true;
-      this.tbRen.ReadOnly = true;
-      this.tbRen.Size = new System.Drawing.Size(160, 136);
-      this.tbRen.Text = "";
+      this.tbRenameBack.BackColor = System.Drawing.SystemColors.ScrollBar;
+      this.tbRenameBack.Enabled = false;
+      this.tbRenameBack.Location = new System.Drawing.Point(4, 4);
+      this.tbRenameBack.Multiline = true;
+      this.tbRenameBack.ReadOnly = true;
+      this.tbRenameBack.Size = new System.Drawing.Size(160, 136);
+      this.tbRenameBack.Text = "";
       this.imageList1.ImageSize = new System.Drawing.Size(16, 16);
       // 
       // MainFrm
@@ -488,7 +488,7 @@ namespace CymeDex
       this.lvFiles.Columns.Add(new ColHeader(strColModified, 60, HorizontalAlignment.Left, true));
       this.lvFiles.Columns.Add(new ColHeader(strColType, 40, HorizontalAlignment.Left, true));
 
-      this.lvFiles.ColumnClick += new ColumnClickEventHandler(listView1_ColumnClick);
+      this.lvFiles.ColumnClick += new ColumnClickEventHandler(lvFiles_ColumnClick);
       this.register = new reg_test.zennodor_reg("cymeDex", "EX1");  // register application
     }
 
@@ -1676,7 +1676,7 @@ namespace CymeDex
     /// <summary>
     /// Column numbers follow the header order set in CustomInit: name, size, modified, type.
     /// </summary>
-    private void listView1_ColumnClick(object sender, ColumnClickEventArgs e)
+    private void lvFiles_ColumnClick(object sender, ColumnClickEventArgs e)
     {
       switch (e.Column)
       {
@@ -1898,8 +1898,9 @@ namespace CymeDex
     }
 
     /// <summary>
-    /// Each string is looked up as "MainFrm-" plus the field or control name; the menu items keep
-    /// the keys that the language tables give them (menuItem1 for the File menu, and so on).
+    /// Each string is looked up as "MainFrm-" plus the field or control name; the menu items and
+    /// labNewName keep the keys that the language tables give them (menuItem1 for the File menu,
+    /// and so on).
     /// </summary>
     private void ChangeLanguages()
     {
@@ -1932,7 +1933,7 @@ namespace CymeDex
       strMess15 = l.GetFromStringTable(left + "strMess15");
       strMess16 = l.GetFromStringTable(left + "strMess16");
       this.Text = l.GetFromStringTable(left + "Text");
-      this.label1.Text = l.GetFromStringTable(left + "label1");
+      this.labNewName.Text = l.GetFromStringTable(left + "label1");
       this.butRenCancel.Text = l.GetFromStringTable(left + "butRenCancel");
       this.contextNewFolder.Text = l.GetFromStringTable(left + "menuItem38");
       this.contextProperties.Text = l.GetFromStringTable(left + "menuItem46");
