@@ -234,9 +234,9 @@ namespace CymeDex
                 //sub item 2
                 if ((fi.Attributes & FileAttributes.Directory) != FileAttributes.Directory)
                 {if (fi.Length / 1048576 > 0)
-                        lvi.SubItems.Add(Math.Round((double)fi.Length / 1048576.00, 2).ToString() + " MB");
+                        lvi.SubItems.Add(Math.Round(fi.Length / 1048576.00, 2).ToString() + " MB");
                     else if ((fi.Length / 1024 > 0) && (fi.Length / 1048576 <= 0))
-                        lvi.SubItems.Add(Math.Round((double)fi.Length / 1024.00, 2).ToString() + " KB");
+                        lvi.SubItems.Add(Math.Round(fi.Length / 1024.00, 2).ToString() + " KB");
                     else
                         lvi.SubItems.Add(fi.Length.ToString() + " bytes");
                 }

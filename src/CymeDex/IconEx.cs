@@ -98,7 +98,7 @@ namespace CymeDex{
 		{
 			MyFileInfo sfi = new MyFileInfo (m_fileName);
 			byte[] FileInfoByteArray = new byte[692];
-			uint FileInfo = SHGetFileInfo(sfi.FullName, 0, FileInfoByteArray, (uint)FileInfoByteArray.Length, SHGFI_ICON | SHGFI_SMALLICON);
+			SHGetFileInfo(sfi.FullName, 0, FileInfoByteArray, (uint)FileInfoByteArray.Length, SHGFI_ICON | SHGFI_SMALLICON);
 
 			// Assumes 32-bit handles, as on the devices this runs on.
 			IntPtr IconPtr = new System.IntPtr (System.BitConverter.ToInt32(FileInfoByteArray, 0));
@@ -115,7 +115,7 @@ namespace CymeDex{
 		{
 		    MyFileInfo sfi = new MyFileInfo(m_fileName);
 		    byte[] FileInfoByteArray = new byte[692];
-			uint FileInfo = SHGetFileInfo(sfi.FullName, 0, FileInfoByteArray, (uint)FileInfoByteArray.Length, SHGFI_ICON);
+			SHGetFileInfo(sfi.FullName, 0, FileInfoByteArray, (uint)FileInfoByteArray.Length, SHGFI_ICON);
 
 			IntPtr IconPtr = new System.IntPtr (System.BitConverter.ToInt32(FileInfoByteArray, 0));
 			Icon SentIcon = new Icon (new System.IO.MemoryStream(GetIcon (IconPtr, true)));
@@ -206,7 +206,7 @@ namespace CymeDex{
             bw.Write (bmi.biSizeImage);
             bw.Write (bmi.biXPelsPerMeter);
             bw.Write (bmi.biYPelsPerMeter);
-            bw.Write ((uint)ColorCount);
+            bw.Write (ColorCount);
             bw.Write (0);
 
             for (int i=0; i < ColorCount; i++) 
@@ -307,8 +307,7 @@ namespace CymeDex{
 		/// </summary>
 		public static IntPtr GetDC(IntPtr hWnd )     
         {             
-			IntPtr hdc = IntPtr.Zero;
-			hdc=GetDCCE(hWnd);
+			IntPtr hdc = GetDCCE(hWnd);
 			if (hdc == IntPtr.Zero)
 				throw new System.Exception("Failed to get DC.");         
 			return hdc;     
@@ -319,11 +318,10 @@ namespace CymeDex{
 		/// </summary>
 		public static IntPtr SelectObject(IntPtr hdc, IntPtr hgdiobj)     
         {        
-			IntPtr hresult = IntPtr.Zero;
 			// verify handles...         
 			CheckHandle (hdc);
 			CheckHandle (hgdiobj);
-            hresult = SelectObjectCE(hdc, hgdiobj);
+            IntPtr hresult = SelectObjectCE(hdc, hgdiobj);
 			if (hresult == IntPtr.Zero)
 				throw new System.Exception("Failed. Selected object is not a region.");
 			return hresult;

@@ -48,7 +48,7 @@ namespace CymeDex
 			try
 			{
 				ds.ReadXml(LocationLangDLL+"language.xml");
-        		return ((object[])ds.Tables[namespc].Rows[0].ItemArray)[0].ToString();
+        		return ds.Tables[namespc].Rows[0].ItemArray[0].ToString();
 			}//end try
 			catch(System.Exception )
 			{
@@ -115,7 +115,7 @@ namespace CymeDex
 			try
 			{
 				ds.ReadXml(LocationLangDLL+"language.xml");
-				return ((object[])ds.Tables[namespc].Rows[0].ItemArray)[0].ToString();
+				return ds.Tables[namespc].Rows[0].ItemArray[0].ToString();
 			}//end try
 			catch(System.Exception )
 			{

@@ -1039,10 +1039,9 @@ namespace CymeDex
             break;
         }
       }
-      catch (Exception exp)
+      catch (Exception)
       {
         // Errors from toolbar actions are swallowed here.
-        string error = exp.Message;
       }
     }
 
@@ -1153,9 +1152,8 @@ namespace CymeDex
     {
       try
       {
-        string Path = "";
         // Collapses the double separator that FullPath produces below the root node "\".
-        Path = node.FullPath.Replace("\\\\", "\\");
+        string Path = node.FullPath.Replace("\\\\", "\\");
         DirectoryInfo di = new DirectoryInfo(Path);
         Hashtable kept = new Hashtable();
         foreach (TreeNode child in node.Nodes)
@@ -1622,8 +1620,7 @@ namespace CymeDex
     {
       try
       {
-        string PathToFile = tvExplorer.SelectedNode.FullPath;
-        PathToFile = tvExplorer.SelectedNode.FullPath.Replace("\\\\", "\\");
+        string PathToFile = tvExplorer.SelectedNode.FullPath.Replace("\\\\", "\\");
         try
         {
           PathToFile = PathToFile + "\\" + this.lvFiles.Items[this.lvFiles.FocusedItem.Index].Text;
@@ -1662,7 +1659,6 @@ namespace CymeDex
           // Recursive delete. Selecting the parent then fires AfterSelect, which rebuilds the tree
           // children and the list.
           Directory.Delete(PathToFile, true);
-          TreeNode tn = tvExplorer.SelectedNode;
           tvExplorer.SelectedNode = tvExplorer.SelectedNode.Parent;
         }
       }
@@ -1836,7 +1832,6 @@ namespace CymeDex
           this.tvExplorer.Enabled = true;
           return;
         }
-        string pathToDir = fi1.DirectoryName;
         // The new path stays in the same directory, so the move acts as a rename.
         string pathToFile = fi1.DirectoryName + "\\" + tbRename.Text;
         pathToFile = pathToFile.Replace("\\\\", "\\");
@@ -2026,8 +2021,7 @@ namespace CymeDex
       try
       {
         #region Add Folders
-        string FullPath = "";
-        FullPath = tvExplorer.SelectedNode.FullPath.Replace("\\\\", "\\");
+        string FullPath = tvExplorer.SelectedNode.FullPath.Replace("\\\\", "\\");
         DirectoryInfo di = new DirectoryInfo(FullPath);
         // Empties the list and both image lists so that image index 0 is the folder icon again.
         this.lvFiles.Invoke(new System.EventHandler(ClearItems)); //To Clear the list of items
@@ -2047,7 +2041,7 @@ namespace CymeDex
           // lvi is a shared field that WorkerUpdate reads on the UI thread. It can be overwritten
           // on the next pass only because Invoke below does not return until the item has been
           // added.
-          lvi = new ListViewItem(s.ToString());
+          lvi = new ListViewItem(s);
           lvi.SubItems.Add("");
           lvi.SubItems.Add("");
           lvi.SubItems.Add(Folder);
@@ -2077,7 +2071,7 @@ namespace CymeDex
         System.IO.FileInfo fi;
         foreach (string s in fi2)
         {
-          pathToFile = FullPath + "\\" + s.ToString();
+          pathToFile = FullPath + "\\" + s;
           pathToFile = pathToFile.Replace("\\\\", "\\");
           fi = new System.IO.FileInfo(pathToFile);
 
