@@ -104,12 +104,12 @@ namespace CymeDex
             this.butNewSearch.Location = new System.Drawing.Point(5, 240);
             this.butNewSearch.Size = new System.Drawing.Size(100, 22);
             this.butNewSearch.Text = "New Search";
-            this.butNewSearch.Click += new System.EventHandler(tbNewSearch_Click);
+            this.butNewSearch.Click += new System.EventHandler(butNewSearch_Click);
             // butView
             this.butView.Location = new System.Drawing.Point(160, 240);
             this.butView.Size = new System.Drawing.Size(65, 22);
             this.butView.Text = "View";
-            this.butView.Click += new System.EventHandler(this.button1_Click);
+            this.butView.Click += new System.EventHandler(this.butView_Click);
             // FindFrm
             this.ClientSize = new System.Drawing.Size(234, 295);
             this.Controls.Add(this.butView);
@@ -258,7 +258,7 @@ namespace CymeDex
             }
         }
 
-        private void tbNewSearch_Click(object sender, System.EventArgs e)
+        private void butNewSearch_Click(object sender, System.EventArgs e)
         {
             tbFind.Text = "";
             if (lvFindFiles.Items.Count > 0)
@@ -294,7 +294,7 @@ namespace CymeDex
             
         }
 
-        private void button1_Click(object sender, System.EventArgs e)
+        private void butView_Click(object sender, System.EventArgs e)
         {
             if (this.lvFindFiles.View == View.Details)
             {
@@ -323,7 +323,7 @@ namespace CymeDex
         private void ChangeLanguages()
         {
             string path = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location)
-                + @"\" + @"Languages" + @"\";
+                + @"\Languages\";
             // Collapses a doubled separator in case the directory already ends with one.
             path = path.Replace(@"\\",@"\");
             Languages lang = new Languages(path);

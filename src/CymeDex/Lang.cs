@@ -70,7 +70,7 @@ namespace CymeDex
 			// 
 			this.lbLang.Location = new System.Drawing.Point(12, 72);
 			this.lbLang.Size = new System.Drawing.Size(212, 142);
-			this.lbLang.SelectedIndexChanged += new System.EventHandler(this.lbSkins_SelectedIndexChanged);
+			this.lbLang.SelectedIndexChanged += new System.EventHandler(this.lbLang_SelectedIndexChanged);
 			// 
 			// mainMenu1
 			// 
@@ -166,7 +166,7 @@ namespace CymeDex
 		#endregion
 		#region events
 
-		private void lbSkins_SelectedIndexChanged(object sender, System.EventArgs e)
+		private void lbLang_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			
 			txtSelectedLng.Text=lbLang.SelectedItem.ToString();

@@ -411,14 +411,14 @@ namespace CymeDex
             // separator meet.
             LANG_DIR = LANG_DIR.Replace("\\\\", "\\");
             Languages l = new Languages(LANG_DIR);
-            String g = "PropertiesFrm-";
-            this.label1.Text = l.GetFromStringTable(g + "label1");
-            this.label2.Text = l.GetFromStringTable(g + "label2");
-            this.label3.Text = l.GetFromStringTable(g + "label3");
-            this.label4.Text = l.GetFromStringTable(g + "label4");
-            this.label5.Text = l.GetFromStringTable(g + "label5");
-            this.label6.Text = l.GetFromStringTable(g + "label6");
-            this.label7.Text = l.GetFromStringTable(g + "label7");
+            String prefix = "PropertiesFrm-";
+            this.label1.Text = l.GetFromStringTable(prefix + "label1");
+            this.label2.Text = l.GetFromStringTable(prefix + "label2");
+            this.label3.Text = l.GetFromStringTable(prefix + "label3");
+            this.label4.Text = l.GetFromStringTable(prefix + "label4");
+            this.label5.Text = l.GetFromStringTable(prefix + "label5");
+            this.label6.Text = l.GetFromStringTable(prefix + "label6");
+            this.label7.Text = l.GetFromStringTable(prefix + "label7");
         }
     }
 }

@@ -25,7 +25,7 @@ namespace CymeDex
       listView1.BeginUpdate();
   
       // Prepare an array of list, that are to be sorted.
-      ArrayList tuple = new ArrayList(0);
+      ArrayList files = new ArrayList(0);
       ArrayList folders = new ArrayList(0);
       //Populate all the files to be sorted.
       for ( int c = 0 ; c < i ; c++ )
@@ -43,14 +43,14 @@ namespace CymeDex
         {
           string pathName = filePath + "\\" + listView1.Items[c].SubItems[0].Text;
           pathName = pathName.Replace("\\\\","\\");
-          tuple.Add(new SortWrapper(listView1.Items[c],whichColumn,pathName,true));
+          files.Add(new SortWrapper(listView1.Items[c],whichColumn,pathName,true));
         }
       }
       //Sort Folders first with respect to NAmes only , Don't sort for size or something else
       if ( whichColumn == 0)
         folders.Sort(0,folders.Count,new SortWrapper.SortComparer(ascending));
 
-      tuple.Sort(0,tuple.Count,new SortWrapper.SortComparer(ascending));
+      files.Sort(0,files.Count,new SortWrapper.SortComparer(ascending));
       
       // remove items from 0 to count of the items
       listView1.Items.Clear();
@@ -60,9 +60,9 @@ namespace CymeDex
       {
         listView1.Items.Add(((SortWrapper)folders[p]).sortItem);
       }
-      for ( int j = 0 ; j < tuple.Count ; j++)
+      for ( int j = 0 ; j < files.Count ; j++)
       {
-        listView1.Items.Add(((SortWrapper)tuple[j]).sortItem);
+        listView1.Items.Add(((SortWrapper)files[j]).sortItem);
       }
       // end the updation
       listView1.EndUpdate();
